@@ -1,7 +1,6 @@
 using System;
 using Swift;
 using Swift.Lib;
-using Swift.Log;
 using Game.Config;
 using DraroTia.Business;
 

@@ -1,6 +1,5 @@
 using Swift;
 using Swift.Lib;
-using Swift.Log;
 using Game.Config;
 
 namespace DraroTia

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Swift;
 using Swift.Lib;
-using Swift.Log;
 
 namespace DraroTia
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using Game.Config;
-using Game.Config.TableBuilds;
 
 namespace DraroTia.Battle
 {
