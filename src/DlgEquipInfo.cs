@@ -92,7 +92,7 @@ public class DlgEquipInfo : MonoBehaviour
 	/// hasEnhancefunc is forced off when the item's rank has enhance_limit 0, so the upgrade button
 	/// never shows for such ranks. Buy is always hidden here.
 	/// </summary>
-	public void SetData(string token, int index, bool hasEnhancefunc = false, bool hasUpDownfunc = false)
+	public void SetData(string token, int index = 0, bool hasEnhancefunc = false, bool hasUpDownfunc = false)
 	{
 		this.etoken = token;
 		this.eindex = index;
@@ -127,7 +127,7 @@ public class DlgEquipInfo : MonoBehaviour
 	/// Sets eid and itag for OnBtnBuy, not etoken or eindex, so take-off, replace and upgrade stay
 	/// hidden because their handlers would use stale values.
 	/// </summary>
-	public void SetData_Tmp(int itemId, string itemtag, bool canBuy, Action<int, string> OnBuy)
+	public void SetData_Tmp(int itemId, string itemtag, bool canBuy, Action<int, string> OnBuy = null)
 	{
 		eid = itemId;
 		itag = itemtag;

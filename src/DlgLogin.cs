@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Runtime.InteropServices;
-using Lang;
 using Swift.Lib;
 using DraroTia.Battle;
 

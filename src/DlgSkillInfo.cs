@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.Config;
 using System;
-using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 

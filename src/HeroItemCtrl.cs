@@ -1,7 +1,6 @@
 using Game.Config;
 using DraroTia;
 using System;
-using Swift.Tsv;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

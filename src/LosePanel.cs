@@ -2,13 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Swift;
-using Swift.Event;
 using Swift.Lib;
 using Game;
 using DraroTia;
 using Game.Config;
 using DraroTia.Battle;
-using Mer.Events;
 
 /// <summary>
 /// Defeat summary panel offering upgrade, training, team and retry routes; stageType picks which
@@ -83,7 +81,7 @@ public class LosePanel : MonoBehaviour
                 if (this.stageType == 1)
                     stage = ConfigMgr.Instance.GetMainNextStage(player.Profile.MainStage);
                 else if (this.stageType == 2)
-                    stage = ConfigMgr.Instance.GetMainNextStage(player.Profile.TowerStage);
+                    stage = ConfigMgr.Instance.GetTowerNextStage(player.Profile.TowerStage);
 
                 StageInfo info = Game.Config.ConfigMgr.Instance.GetStageInfo(stage);
                 if (info != null)

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Game.Config;
 using Pb;
 using DraroTia;
@@ -40,6 +39,7 @@ public class MainDlg : MonoBehaviour
     Button btnQQ;
     Button btnTest;
     Button btnSign;
+    Button btnProduct;
 
     GameObject goTask_RedPoint;
     GameObject goBag_RedPoint;
@@ -81,6 +81,7 @@ public class MainDlg : MonoBehaviour
         btnQQ = pair.GetCtrlComponent<Button>("QQ");
         btnTest = pair.GetCtrlComponent<Button>("btntest");
         btnSign = pair.GetCtrlComponent<Button>("btnSign");
+        btnProduct = pair.GetCtrlComponent<Button>("btnproduct");
 
         // All red dots start hidden. Start and the listeners then decide which ones to show.
         goSign_RedPoint = pair.GetCtrl("redpoint");
@@ -107,6 +108,7 @@ public class MainDlg : MonoBehaviour
         btnQQ.onClick.AddListener(OnQQBtn);
         btnTest.onClick.AddListener(OnTestBtn);
         btnSign.onClick.AddListener(OnSignBtn);
+        btnProduct.onClick.AddListener(OnProductBtn);
 
         // Each profile field listener is removed again in OnDestroy. The names must match on both
         // sides.

@@ -6,7 +6,6 @@ using Swift.Lib;
 using Swift.Server;
 using Swift.Common;
 using Swift.Cmd;
-using Swift.SmartFox;
 
 //对RPC进行封装的网络类
 public class NetworkBehaviour : UnityEngine.MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Swift;
-using Swift.Event;
 using Swift.Lib;
 using Swift.Server;
 using Cfg = Game.Config;

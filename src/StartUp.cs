@@ -1,16 +1,7 @@
 using System;
 using UnityEngine;
-using Game.MainCity;
-using Game.UI;
-using Game.Team;
-using Game.Hero;
-using Game.Battle;
-using Game.ER;
-using Game.InstEvent;
 
-using Mer.gsdb;
 
-using MerClient;
 using System.Net.Sockets;
 using Stateless;
 

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using Swift.Lib;
+
+namespace Game
+{
+    /// <summary>
+    /// Events by name: screens listen with AddListener, others raise them with Execute. Nobody
+    /// removes a listener, so one whose screen was destroyed is dropped when next raised.
+    /// </summary>
+    public class EventSystemManager
+    {
+        public static readonly EventSystemManager Instance = new EventSystemManager();
+
+        readonly Dictionary<string, Action<Dbase>> listeners = new Dictionary<string, Action<Dbase>>();
+
+        public void AddListener(string evt, Action<Dbase> cb)
+        {
+            Action<Dbase> cbs;
+            listeners.TryGetValue(evt, out cbs);
+            listeners[evt] = cbs + cb;
+        }
+
+        public void Execute(string evt, Dbase args = null)
+        {
+            Action<Dbase> cbs;
+            if (!listeners.TryGetValue(evt, out cbs) || cbs == null)
+                return;
+            foreach (Action<Dbase> cb in cbs.GetInvocationList())
+            {
+                UnityEngine.Object owner = cb.Target as UnityEngine.Object;
+                if (owner is UnityEngine.Object && owner == null)
+                    listeners[evt] -= cb;
+                else
+                    cb(args);
+            }
+        }
+    }
+}

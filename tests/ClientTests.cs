@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Swift.Lib;
+using DraroTia;
+using DraroTia.Business;
+using Xunit;
+
+/// <summary>
+/// Start, login and the main screen (jobs 1, 2, 4), through StartUp, DlgLogin, DlgMgr and the
+/// data the server stand-in pushes.
+/// </summary>
+public class ClientTests
+{
+    [Fact]
+    public void StartSetsUpManagersAndShowsLogin()
+    {
+        using (new TestGame(withServer: false, login: false))
+        {
+            Assert.True(StartUp.Instance.IsStart);
+            Assert.True(NetworkBehaviour.Instance != null);
+            Assert.True(TestGame.Shown("DlgLogin/btnLogin"));
+            Assert.NotNull(ABResMgr.LoadMainAsset<GameObject>("HeroItem"));
+        }
+    }
+
+    [Fact]
+    public void LoginShowsMainScreenWithSavedPlayer()
+    {
+        using (TestGame g = new TestGame())
+        {
+            Dbase profile = Dbase.FromJson(File.ReadAllText(g.SavePath)).Query<Dbase>("playerP");
+            Assert.False(TestGame.Shown("DlgLogin"));
+            Assert.Equal(profile.QueryString("name"), TestGame.Text("MainDlg/topbar/name"));
+            Assert.Equal("1001", PlayerMgr.Instance.LoginData.QueryString("account"));
+            Assert.Equal("1001", ProjectS.Game.Player.Instance.PlayerID);
+        }
+    }
+
+    [Fact]
+    public void LoginWithoutServerShowsErrorTip()
+    {
+        using (new TestGame(withServer: false, login: false))
+        {
+            Engine.Click("DlgLogin/btnLogin");
+            Assert.True(TestGame.StepUntil(() => TestGame.Shown("TipBox")));
+            Assert.StartsWith("连接服务器失败", TestGame.Text("TipBox/Msg"));
+            Assert.True(TestGame.Shown("DlgLogin"));
+            Engine.Wait(2.5f);
+            Assert.False(TestGame.Shown("TipBox"));
+        }
+    }
+
+    [Fact]
+    public void MainScreenShowsProfileDotsTipsAndTabs()
+    {
+        using (TestGame g = new TestGame())
+        {
+            PlayerData pd = PlayerMgr.Instance.Player;
+            Dbase profile = Dbase.FromJson(File.ReadAllText(g.SavePath)).Query<Dbase>("playerP");
+            Assert.Equal(profile.QueryString("money"), TestGame.Text("silver"));
+            Assert.Equal(profile.QueryString("gem"), TestGame.Text("diamond"));
+            Assert.Equal(profile.QueryString("soul"), TestGame.Text("soul"));
+            int sub;
+            Assert.Equal(bnCommonHelper.SectLevelCalc(profile.QueryInt("sectExp"), out sub) + "级", TestGame.Text("MainDlg/topbar/level"));
+
+            // Dots as MainDlg decides them; marking the sect features read clears the sect dot.
+            Assert.Equal(bnCommonHelper.HasSignReward(pd), TestGame.Shown("btnSign/redpoint"));
+            Assert.Equal(pd.Profile.HasUnReceivedTask(), TestGame.Shown("btntask/redpoint"));
+            int stage = pd.Profile.MainStage;
+            Assert.Equal(stage >= GlobalConst.WineShopUnlock || stage >= GlobalConst.MarketUnlock || stage >= GlobalConst.UpgradeUnlock,
+                TestGame.Shown("btnmenpai/redpoint"));
+            foreach (string key in new[] { "wineKnown", "marketKnown", "upgradeKnown" })
+                RedPointMgr.Instance.SetKnown(key);
+            Assert.False(TestGame.Shown("btnmenpai/redpoint"));
+
+            // A pushed profile change redraws the currency.
+            Dbase gem = new Dbase { { "rKey", "playerP" }, { "rInfo", new Dbase { { "gem", 7L } } } };
+            PlayerMgr.Instance.ApplyRefresh(new List<object> { gem }, false);
+            Assert.Equal("7", TestGame.Text("diamond"));
+
+            Assert.True(Engine.Click("diamondbg"));
+            Assert.Contains(Game.Config.ConfigMgr.Instance.GetLootTypeInfo(1).name, Engine.Dump("TipDlg"));
+
+            // Each tab shows its panel alone; chat hides the top bar, hero and chat the right bar.
+            Assert.True(TestGame.Shown("ChallengeDlg"));
+            Assert.True(Engine.Click("MainDlg/btnchat"));
+            Assert.True(TestGame.Shown("ChatDlg"));
+            Assert.False(TestGame.Shown("ChallengeDlg"));
+            Assert.False(TestGame.Shown("MainDlg/topbar"));
+            Assert.True(Engine.Click("MainDlg/btnhero"));
+            Assert.True(TestGame.Shown("DlgHeroList"));
+            Assert.False(TestGame.Shown("ChatDlg"));
+            Assert.True(TestGame.Shown("MainDlg/topbar"));
+            Assert.False(TestGame.Shown("MainDlg/rightbar"));
+        }
+    }
+}

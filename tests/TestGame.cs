@@ -1,0 +1,116 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Swift.Common;
+using Xunit;
+
+// The engine stand-in and the game keep static state, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Shared test helper: a fresh data folder (GAME_DATA_DIR), the server stand-in on a free loopback
+/// port with a copy of the sample save, the boot scene as example/ builds it (a StartUp object and
+/// UI/DlgLogin), the login, and frame stepping until a condition holds.
+/// </summary>
+public sealed class TestGame : IDisposable
+{
+    public readonly string DataDir;
+    public readonly string SavePath;
+    readonly GameServer.Server server;
+
+    public TestGame(bool withServer = true, bool login = true)
+    {
+        Engine.Reset();
+        // Network objects of an earlier test are gone; their handlers must not see this test's messages.
+        foreach (string evt in new[] { "OnConnectionLost", "OnMsgArrived", "OnResponseArrived" })
+            typeof(RpcConnection).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+
+        DataDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataDir);
+        SavePath = Path.Combine(DataDir, "save.json");
+        File.Copy(Path.Combine(RepoDir(), "stubs/GameServer/save.sample.json"), SavePath);
+        int port = FreePort();
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
+        Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port.ToString());
+        if (withServer)
+        {
+            server = new GameServer.Server(SavePath);
+            server.Start("127.0.0.1", port);
+        }
+
+        new GameObject("StartUp").AddComponent<StartUp>();
+        GameObject dlg = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/DlgLogin"));
+        dlg.name = "DlgLogin";
+        Engine.Step();
+        if (login)
+            Login("1001");
+    }
+
+    public void Login(string id)
+    {
+        Engine.Input("DlgLogin/ipfTempID", id);
+        Assert.True(Engine.Click("DlgLogin/btnLogin"));
+        Assert.True(StepUntil(() => Engine.Find("MainDlg") != null), "main screen not shown");
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// Steps frames (with real time passing, for the network threads) until cond holds.
+    /// </summary>
+    public static bool StepUntil(Func<bool> cond, double seconds = 10)
+    {
+        Stopwatch sw = Stopwatch.StartNew();
+        while (!cond())
+        {
+            if (sw.Elapsed.TotalSeconds > seconds)
+                return false;
+            Thread.Sleep(2);
+            Engine.Step();
+        }
+        return true;
+    }
+
+    public static bool Shown(string path)
+    {
+        GameObject go = Engine.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    public static string Text(string path)
+    {
+        GameObject go = Engine.Find(path);
+        Assert.True(go != null, path + " not found");
+        return go.GetComponent<Text>().text;
+    }
+
+    public void Dispose()
+    {
+        if (server != null)
+            server.Stop();
+        Engine.Reset();
+    }
+
+    static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    static string RepoDir()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "stubs/GameServer/save.sample.json")))
+            dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+}
