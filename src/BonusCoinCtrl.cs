@@ -1,0 +1,29 @@
+using Game.Config;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Currency reward: the loot type's icon and name, and the amount.
+/// </summary>
+public class BonusCoinCtrl : MonoBehaviour
+{
+    private Image icon;
+    private Text nameTxt;
+    private Text cntTxt;
+
+    private void Awake()
+    {
+        var pair = GetComponent<UICtrlPair>();
+        this.icon = pair.GetCtrlComponent<Image>("Icon");
+        this.nameTxt = pair.GetCtrlComponent<Text>("NameTxt");
+        this.cntTxt = pair.GetCtrlComponent<Text>("CntTxt");
+    }
+
+    public void SetData(int type, int num)
+    {
+        LootTypeInfo info = ConfigMgr.Instance.GetLootTypeInfo(type);
+        this.icon.sprite = IconMgr.GetBonus(type.ToString());
+        this.nameTxt.text = info == null ? string.Empty : info.name;
+        this.cntTxt.text = num.ToString();
+    }
+}
