@@ -4,10 +4,12 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Swift.Common;
+using Swift.Lib;
 using Xunit;
 
 // The engine stand-in and the game keep static state, so tests run one at a time.
@@ -24,7 +26,8 @@ public sealed class TestGame : IDisposable
     public readonly string SavePath;
     readonly GameServer.Server server;
 
-    public TestGame(bool withServer = true, bool login = true)
+    /// <param name="editSave">changes the save copy before the server reads it</param>
+    public TestGame(bool withServer = true, bool login = true, Action<Dbase> editSave = null)
     {
         Engine.Reset();
         // Network objects of an earlier test are gone; their handlers must not see this test's messages.
@@ -35,7 +38,14 @@ public sealed class TestGame : IDisposable
         Directory.CreateDirectory(DataDir);
         SavePath = Path.Combine(DataDir, "save.json");
         File.Copy(Path.Combine(RepoDir(), "stubs/GameServer/save.sample.json"), SavePath);
+        if (editSave != null)
+        {
+            Dbase save = Dbase.FromJson(File.ReadAllText(SavePath));
+            editSave(save);
+            File.WriteAllText(SavePath, save.ToJson());
+        }
         int port = FreePort();
+        Environment.SetEnvironmentVariable("GAME_ASSETS", Path.Combine(RepoDir(), "Assets"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
         Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port.ToString());
@@ -62,9 +72,10 @@ public sealed class TestGame : IDisposable
     }
 
     /// <summary>
-    /// Steps frames (with real time passing, for the network threads) until cond holds.
+    /// Steps frames (with real time passing, for the network threads) until cond holds; dt 0
+    /// waits for replies without game time passing.
     /// </summary>
-    public static bool StepUntil(Func<bool> cond, double seconds = 10)
+    public static bool StepUntil(Func<bool> cond, double seconds = 10, float dt = 1f / 30f)
     {
         Stopwatch sw = Stopwatch.StartNew();
         while (!cond())
@@ -72,7 +83,7 @@ public sealed class TestGame : IDisposable
             if (sw.Elapsed.TotalSeconds > seconds)
                 return false;
             Thread.Sleep(2);
-            Engine.Step();
+            Engine.Step(dt);
         }
         return true;
     }
@@ -106,11 +117,9 @@ public sealed class TestGame : IDisposable
         return port;
     }
 
-    static string RepoDir()
+    // The folder above tests/, wherever the build output is (e.g. --artifacts-path).
+    static string RepoDir([CallerFilePath] string file = null)
     {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "stubs/GameServer/save.sample.json")))
-            dir = Path.GetDirectoryName(dir);
-        return dir;
+        return Path.GetDirectoryName(Path.GetDirectoryName(file));
     }
 }
