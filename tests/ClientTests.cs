@@ -34,6 +34,8 @@ public class ClientTests
             Assert.Equal(profile.QueryString("name"), TestGame.Text("MainDlg/topbar/name"));
             Assert.Equal("1001", PlayerMgr.Instance.LoginData.QueryString("account"));
             Assert.Equal("1001", ProjectS.Game.Player.Instance.PlayerID);
+            // The login is reported to analytics with the player's name.
+            Assert.Contains("SetAccountName 1001 " + profile.QueryString("name"), TalkingDataGA.Calls);
         }
     }
 
