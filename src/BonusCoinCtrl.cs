@@ -21,9 +21,8 @@ public class BonusCoinCtrl : MonoBehaviour
 
     public void SetData(int type, int num)
     {
-        LootTypeInfo info = ConfigMgr.Instance.GetLootTypeInfo(type);
         this.icon.sprite = IconMgr.GetBonus(type.ToString());
-        this.nameTxt.text = info == null ? string.Empty : info.name;
+        this.nameTxt.text = BonusType.GetBonusName(type);
         this.cntTxt.text = num.ToString();
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using Swift;
 using Swift.Lib;
+using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +35,25 @@ public class BonusDlg : MonoBehaviour
         {
             GameObjectUtil.CreateItem(bonusPrefab, lst).GetComponent<BonusCtrl>().SetData(db);
         }
+    }
+
+    /// <summary>
+    /// A reward request's reply: a failure shows its description as a tip, a success its
+    /// "bonusLst" (when not empty) in this dialog. False on a failure.
+    /// </summary>
+    public static bool ShowReply(Dbase res)
+    {
+        if (!RpcResponseUtil.IsSuccessAll(res))
+        {
+            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+            return false;
+        }
+        List<Dbase> list = res.QueryList<Dbase>("bonusLst");
+        if (list != null && list.Count > 0)
+        {
+            DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle).GetComponent<BonusDlg>().SetData(list, string.Empty);
+        }
+        return true;
     }
 
     /// <summary>

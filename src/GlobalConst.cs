@@ -39,7 +39,7 @@ public static class GlobalConst
 
     public static void LoadConstDb()
     {
-        foreach (ConstInfo o in ConfigMgr.LoadTable<ConstInfo>("ConstInfo"))
+        foreach (ConstInfo o in ConfigMgr.LoadTable<ConstInfo>())
         {
             FieldInfo field = typeof(GlobalConst).GetField(o.name);
             if (field == null)

@@ -52,7 +52,7 @@ public class HeroRankUpDlg : MonoBehaviour
         {
             // The rank's rankup_num heroes of the same id (group and rank) are the materials.
             int need = ConfigMgr.Instance.GetRankInfo(h.Quality).rankup_num;
-            if (taken.Contains(h) || need <= 0 || ConfigMgr.Instance.GetHeroInfo(ConfigHelper.GetNextHeroRank(h.hInfo.group, h.Quality)) == null)
+            if (taken.Contains(h) || need <= 0 || ConfigHelper.GetNextHeroRank(h.hInfo.group, h.Quality) == 0)
             {
                 continue;
             }

@@ -1,10 +1,8 @@
-using System.Collections.Generic;
 using Game;
 using Game.Config;
 using DraroTia;
 using Swift;
 using Swift.Lib;
-using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,16 +53,7 @@ public class SignItemCtrl : MonoBehaviour
         args.Add("day", day);
         GameSession.Instance.SendAsyn((int)RpcCmd.Sign, args, (Dbase res) =>
         {
-            if (!RpcResponseUtil.IsSuccessAll(res))
-            {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
-                return;
-            }
-            List<Dbase> list = res.QueryList<Dbase>("bonusLst");
-            if (list != null && list.Count > 0)
-            {
-                DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle).GetComponent<BonusDlg>().SetData(list, string.Empty);
-            }
+            if (!BonusDlg.ShowReply(res)) return;
             EventSystemManager.Instance.Execute("RefreshSign");
             EventSystemManager.Instance.Execute("RefreshSignPoint");
         });

@@ -1,9 +1,6 @@
-using System.Collections.Generic;
 using Game.Config;
 using DraroTia;
-using Swift;
 using Swift.Lib;
-using Swift.Server;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -64,18 +61,6 @@ public class TaskDlg : MonoBehaviour
     {
         Dbase args = new Dbase();
         args.Add("id", id);
-        GameSession.Instance.SendAsyn((int)RpcCmd.TaskReward, args, (Dbase res) =>
-        {
-            if (!RpcResponseUtil.IsSuccessAll(res))
-            {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
-                return;
-            }
-            List<Dbase> list = res.QueryList<Dbase>("bonusLst");
-            if (list != null && list.Count > 0)
-            {
-                DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle).GetComponent<BonusDlg>().SetData(list, string.Empty);
-            }
-        });
+        GameSession.Instance.SendAsyn((int)RpcCmd.TaskReward, args, (Dbase res) => BonusDlg.ShowReply(res));
     }
 }

@@ -15,7 +15,6 @@ namespace DraroTia.Battle
     {
         public BuffInfo info;
         public BattleHeroData owner;
-        public object caster;
         public int multiple;
         public int round;
     }
@@ -41,7 +40,7 @@ namespace DraroTia.Battle
             Buff b = buffs.Find(x => x.owner == target && x.info.id == buffID);
             if (b == null)
             {
-                b = new Buff { info = info, owner = target, caster = caster };
+                b = new Buff { info = info, owner = target };
                 buffs.Add(b);
             }
             b.multiple++;

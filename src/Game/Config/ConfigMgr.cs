@@ -42,25 +42,25 @@ namespace Game.Config
 
         public void Init()
         {
-            skills = Index(LoadTable<SkillInfo>("SkillInfo"), o => o.id);
+            skills = Index<SkillInfo>(o => o.id);
             FillSkillGroups();
-            ranks = Index(LoadTable<RankInfo>("RankInfo"), o => o.rank);
-            heroes = Index(LoadTable<HeroInfo>("HeroInfo"), o => o.id);
-            heroGrades = Index(LoadTable<HeroGradeInfo>("HeroGradeInfo"), o => o.level);
-            fights = Index(LoadTable<FightInfo>("FightInfo"), o => o.id);
-            npcs = Index(LoadTable<NpcInfo>("NpcInfo"), o => o.id);
-            items = Index(LoadTable<ItemInfo>("ItemInfo"), o => o.id);
-            equipProps = Index(LoadTable<EquipPropInfo>("EquipPropInfo"), o => o.id);
-            equipEnhances = Index(LoadTable<EquipEnhanceInfo>("EquipEnhanceInfo"), o => o.id);
-            sectGrades = new SortedDictionary<int, SectGradeInfo>(Index(LoadTable<SectGradeInfo>("SectGradeInfo"), o => o.grade));
-            trials = Index(LoadTable<TrialInfo>("TrialInfo"), o => o.id);
-            buffs = Index(LoadTable<BuffInfo>("BuffInfo"), o => o.id);
-            stages = Index(LoadTable<StageInfo>("StageInfo"), o => o.id);
-            shops = Index(LoadTable<ShopInfo>("ShopInfo"), o => o.id);
-            lootTypes = Index(LoadTable<LootTypeInfo>("LootTypeInfo"), o => o.id);
-            signs = Index(LoadTable<SignInfo>("SignInfo"), o => o.day);
-            tasks = Index(LoadTable<TaskInfo>("TaskInfo"), o => o.id);
-            lotteries = LoadTable<LotteryCustomInfo>("LotteryCustomInfo");
+            ranks = Index<RankInfo>(o => o.rank);
+            heroes = Index<HeroInfo>(o => o.id);
+            heroGrades = Index<HeroGradeInfo>(o => o.level);
+            fights = Index<FightInfo>(o => o.id);
+            npcs = Index<NpcInfo>(o => o.id);
+            items = Index<ItemInfo>(o => o.id);
+            equipProps = Index<EquipPropInfo>(o => o.id);
+            equipEnhances = Index<EquipEnhanceInfo>(o => o.id);
+            sectGrades = new SortedDictionary<int, SectGradeInfo>(Index<SectGradeInfo>(o => o.grade));
+            trials = Index<TrialInfo>(o => o.id);
+            buffs = Index<BuffInfo>(o => o.id);
+            stages = Index<StageInfo>(o => o.id);
+            shops = Index<ShopInfo>(o => o.id);
+            lootTypes = Index<LootTypeInfo>(o => o.id);
+            signs = Index<SignInfo>(o => o.day);
+            tasks = Index<TaskInfo>(o => o.id);
+            lotteries = LoadTable<LotteryCustomInfo>();
 
             mainStages = new List<StageInfo>();
             towerStages = new List<StageInfo>();
@@ -76,10 +76,11 @@ namespace Game.Config
         }
 
         /// <summary>
-        /// Reads the rows of the table name. Also used by GlobalConst.
+        /// Reads the rows of the table named after the row class T. Also used by GlobalConst.
         /// </summary>
-        public static List<T> LoadTable<T>(string name)
+        public static List<T> LoadTable<T>()
         {
+            string name = typeof(T).Name;
             TextAsset asset = Resources.Load<TextAsset>("Config/" + name);
             if (asset == null)
             {
@@ -117,10 +118,13 @@ namespace Game.Config
             }
         }
 
-        static Dictionary<int, T> Index<T>(List<T> rows, Func<T, int> key)
+        /// <summary>
+        /// The rows of T's table by key.
+        /// </summary>
+        static Dictionary<int, T> Index<T>(Func<T, int> key)
         {
             Dictionary<int, T> dict = new Dictionary<int, T>();
-            foreach (T o in rows)
+            foreach (T o in LoadTable<T>())
             {
                 dict[key(o)] = o;
             }
@@ -130,7 +134,7 @@ namespace Game.Config
         static T Find<T>(Dictionary<int, T> dict, int id) where T : class
         {
             T o;
-            return dict != null && dict.TryGetValue(id, out o) ? o : null;
+            return dict.TryGetValue(id, out o) ? o : null;
         }
 
         /// <summary>
