@@ -24,10 +24,7 @@ public static class TalkingDataGA
 
     internal static void Record(string call)
     {
-        lock (Calls)
-        {
-            Calls.Add(call);
-        }
+        Calls.Add(call);
         Console.WriteLine("[TalkingData] " + call);
     }
 }

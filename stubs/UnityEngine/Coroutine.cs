@@ -1,25 +1,10 @@
-// Part of the stand-in for the Unity engine: coroutines, their yield instructions, and Time.
+// Part of the stand-in for the Unity engine: coroutines, WaitForSecondsRealtime, and Time.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
+    public sealed class WaitForSecondsRealtime
     {
         internal readonly float seconds;
 
@@ -29,13 +14,12 @@ namespace UnityEngine
         }
     }
 
-    // Runs after Update: `yield return null` resumes next frame, a WaitForSeconds(Realtime) once
-    // its time has passed, a Coroutine once that one ended; a yielded IEnumerator runs nested.
-    public sealed class Coroutine : YieldInstruction
+    // Runs after Update: `yield return null` resumes next frame, a WaitForSecondsRealtime once
+    // its time has passed.
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        object wait;
+        readonly IEnumerator routine;
         double until;
         int frame;
         internal bool done;
@@ -43,55 +27,33 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
 
         internal bool Ready
         {
-            get
-            {
-                Coroutine other = wait as Coroutine;
-                if (Time.frameCount <= frame)
-                {
-                    return false;
-                }
-                return other != null ? other.done : Time.now >= until;
-            }
+            get { return Time.frameCount > frame && Time.now >= until; }
         }
 
         internal void Advance()
         {
-            while (stack.Count > 0 && !done)
+            bool more = false;
+            try
             {
-                IEnumerator e = stack.Peek();
-                bool more;
-                try
-                {
-                    more = e.MoveNext();
-                }
-                catch (Exception ex)
-                {
-                    Debug.LogException(ex);
-                    break;
-                }
-                if (!more)
-                {
-                    stack.Pop();
-                    continue;
-                }
-                if (e.Current is IEnumerator)
-                {
-                    stack.Push((IEnumerator)e.Current);
-                    continue;
-                }
-                wait = e.Current;
-                frame = Time.frameCount;
-                WaitForSeconds ws = wait as WaitForSeconds;
-                WaitForSecondsRealtime wr = wait as WaitForSecondsRealtime;
-                until = Time.now + (ws != null ? ws.seconds : wr != null ? wr.seconds : 0);
+                more = routine.MoveNext();
+            }
+            catch (Exception ex)
+            {
+                Debug.LogException(ex);
+            }
+            if (!more)
+            {
+                done = true;
                 return;
             }
-            done = true;
+            WaitForSecondsRealtime wr = routine.Current as WaitForSecondsRealtime;
+            frame = Time.frameCount;
+            until = Time.now + (wr != null ? wr.seconds : 0);
         }
     }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> messages = new Dictionary<Tuple<Type, string>, MethodInfo>();
         static bool quitSent;
-        internal static int mainThread = -1;
 
         public static bool QuitRequested { get; internal set; }
 
@@ -31,7 +30,6 @@ namespace UnityEngine
             {
                 return;
             }
-            mainThread = Thread.CurrentThread.ManagedThreadId;
             Time.Advance(dt);
             foreach (MonoBehaviour mb in Behaviours())
             {
@@ -41,13 +39,7 @@ namespace UnityEngine
                     Send(mb, "Start");
                 }
             }
-            foreach (MonoBehaviour mb in Behaviours())
-            {
-                if (mb.started && mb.isActiveAndEnabled)
-                {
-                    Send(mb, "Update");
-                }
-            }
+            SendStarted("Update");
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (!co.done && co.Ready)
@@ -56,13 +48,7 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(co => co.done);
-            foreach (MonoBehaviour mb in Behaviours())
-            {
-                if (mb.started && mb.isActiveAndEnabled)
-                {
-                    Send(mb, "LateUpdate");
-                }
-            }
+            SendStarted("LateUpdate");
             while (pendingDestroy.Count > 0)
             {
                 Object obj = pendingDestroy[0];
@@ -222,9 +208,20 @@ namespace UnityEngine
             {
                 sb.Append(" fill=").Append(image.fillAmount.ToString("0.###", CultureInfo.InvariantCulture));
             }
-            if (b is Selectable && !((Selectable)b).IsInteractable())
+            if (b is Selectable && !((Selectable)b).interactable)
             {
                 sb.Append(" interactable=false");
+            }
+        }
+
+        static void SendStarted(string message)
+        {
+            foreach (MonoBehaviour mb in Behaviours())
+            {
+                if (mb.started && mb.isActiveAndEnabled)
+                {
+                    Send(mb, message);
+                }
             }
         }
 
@@ -338,11 +335,7 @@ namespace UnityEngine
             }
             try
             {
-                IEnumerator routine = method.Invoke(mb, null) as IEnumerator;
-                if (routine != null)
-                {
-                    StartCoroutine(mb, routine);
-                }
+                method.Invoke(mb, null);
             }
             catch (TargetInvocationException e)
             {

@@ -155,7 +155,7 @@ namespace UnityEngine
         {
             GameObject go = Find(path);
             InputField field = Hit(go) ? go.GetComponent<InputField>() : null;
-            if (field == null || !field.isActiveAndEnabled || !field.IsInteractable())
+            if (field == null || !field.isActiveAndEnabled || !field.interactable)
             {
                 return false;
             }
@@ -219,7 +219,7 @@ namespace UnityEngine
         // A handler that is a non-interactable Selectable ignores the event.
         static bool Takes<T>(GameObject target)
         {
-            return target != null && target.components.Any(c => c is T && Usable(c) && !(c is Selectable && !((Selectable)c).IsInteractable()));
+            return target != null && target.components.Any(c => c is T && Usable(c) && !(c is Selectable && !((Selectable)c).interactable));
         }
 
         // Runs every enabled handler of type T on target; errors are logged as Unity does.

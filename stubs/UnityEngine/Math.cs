@@ -43,16 +43,12 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b) : this(r, g, b, 1f)
-        {
-        }
-
-        public Color(float r, float g, float b, float a)
+        public Color(float r, float g, float b)
         {
             this.r = r;
             this.g = g;
             this.b = b;
-            this.a = a;
+            a = 1f;
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f); } }

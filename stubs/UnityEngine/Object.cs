@@ -1,10 +1,8 @@
 // Part of the stand-in for the Unity engine: UnityEngine.Object with Instantiate, Destroy and the
 // "destroyed object equals null" rule.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace UnityEngine
@@ -57,15 +55,15 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
+        public static GameObject Instantiate(GameObject original)
         {
-            return (T)Clone(original, null, true);
+            return Clone(original, null, true);
         }
 
         // The copy keeps its local position, scale and activeSelf under the new parent.
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
-            return (T)Clone(original, parent, true);
+            return Clone(original, parent, true);
         }
 
         // Takes effect at the end of the frame, as in Unity.
@@ -76,17 +74,16 @@ namespace UnityEngine
 
         // Copies the object's tree and the serialized fields of its components; references into
         // the copied tree point to the copies. A live copy joins the scene and wakes before return.
-        internal static Object Clone(Object original, Transform parent, bool live)
+        internal static GameObject Clone(GameObject original, Transform parent, bool live)
         {
-            GameObject src = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject copy = CopyTree(src, map);
-            copy.name = src.name + "(Clone)";
+            GameObject copy = CopyTree(original, map);
+            copy.name = original.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
             {
                 if (pair.Key is Component)
                 {
-                    CopyFields(pair.Key, pair.Value, pair.Key.GetType(), typeof(Component), map);
+                    CopyFields(pair.Key, pair.Value, map);
                 }
             }
             copy.asset = !live;
@@ -95,7 +92,7 @@ namespace UnityEngine
             {
                 Engine.Refresh(copy);
             }
-            return map[original];
+            return copy;
         }
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
@@ -121,9 +118,9 @@ namespace UnityEngine
 
         // Unity's serialization rules: public or [SerializeField] instance fields, not readonly,
         // not [NonSerialized], of a serializable type.
-        static void CopyFields(object src, object dst, Type type, Type stop, Dictionary<Object, Object> map)
+        static void CopyFields(Object src, Object dst, Dictionary<Object, Object> map)
         {
-            for (Type t = type; t != null && t != stop; t = t.BaseType)
+            for (Type t = src.GetType(); t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -135,37 +132,27 @@ namespace UnityEngine
             }
         }
 
+        // The kinds the game's components serialize: values, strings, engine objects, and
+        // one-dimensional arrays of them.
         static bool Serializable(Type t)
         {
-            if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
-            {
-                return true;
-            }
             if (t.IsArray)
             {
                 return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             }
-            if (t.IsGenericType)
-            {
-                return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
-            }
-            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
-                && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t);
         }
 
         static object CopyValue(object value, Type type, Dictionary<Object, Object> map)
         {
-            if (value == null || value is string || type.IsValueType)
-            {
-                return value;
-            }
             Object obj = value as Object;
+            Array array = value as Array;
             if (obj != null)
             {
                 Object copy;
                 return map.TryGetValue(obj, out copy) ? copy : obj;
             }
-            if (value is Array array)
+            if (array != null)
             {
                 Type elem = type.GetElementType();
                 Array result = Array.CreateInstance(elem, array.Length);
@@ -175,18 +162,7 @@ namespace UnityEngine
                 }
                 return result;
             }
-            if (value is IList list)
-            {
-                IList result = (IList)Activator.CreateInstance(type);
-                foreach (object item in list)
-                {
-                    result.Add(CopyValue(item, type.GetGenericArguments()[0], map));
-                }
-                return result;
-            }
-            object inner = RuntimeHelpers.GetUninitializedObject(value.GetType());
-            CopyFields(value, inner, value.GetType(), null, map);
-            return inner;
+            return value;
         }
     }
 }

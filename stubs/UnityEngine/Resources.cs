@@ -12,22 +12,18 @@
 //     Item prefab=UI/Ctrl/StuffItem inactive tag=SkillSlot
 //
 // - One object a line, two spaces of indent per level (one root); the first token is the name.
-// - Bare words after it are component type names (short or full class name, from this assembly
-//   or any loaded one that references it, such as Assembly-CSharp), added in order with their
+// - Bare words after it are component type names (short class name, from this assembly or any
+//   loaded one that references it, such as Assembly-CSharp), added in order with their
 //   [RequireComponent]s; every object has a Transform, replaced by a RectTransform when listed.
-// - key=value tokens are attributes; a value with spaces goes in double quotes (\" \\ \n escapes):
-//   inactive (a bare word), tag=X, text=... (the Text or InputField on the object), isOn=true,
-//   interactable=false, value=0.5 (Slider), group=PATH (the ToggleGroup on the object at PATH),
-//   sprite=NAME (a placeholder sprite), prefab=UI/Path (the object is a copy of that prefab,
-//   named by this line; its own lines may add components and children), and inspector fields
-//   Comp.field=VALUE: for a GameObject, Transform or component field, VALUE is a path from the
-//   prefab's root ("." is the root; a path that names no object there may name a prefab under
-//   Resources), giving that object, its Transform or its component of the field's type; a Sprite
-//   field takes a sprite name; arrays and Lists are comma-separated; anything else is a literal
-//   (number, string, bool, enum name).
+// - key=value tokens are attributes; a value with spaces goes in double quotes:
+//   inactive (a bare word), tag=X, text=... (the Text on the object), isOn=true,
+//   group=PATH (the ToggleGroup on the object at PATH), prefab=UI/Path (the object is a copy of
+//   that prefab, named by this line; its own lines may add components and children), and
+//   inspector fields Comp.field=VALUE (a public field): for a component field, VALUE is a path
+//   from the prefab's root giving that object's component of the field's type; arrays are
+//   comma-separated; anything else is a literal (number, string, bool).
 // - Attributes are applied after the whole tree is built, in file order.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -114,7 +110,6 @@ namespace UnityEngine
             {
                 return null;
             }
-            cache["GameObject:" + path] = null;     // a layout that includes itself finds nothing
             List<GameObject> stack = new List<GameObject>();
             List<Tuple<GameObject, string, int>> attributes = new List<Tuple<GameObject, string, int>>();
             string[] lines = File.ReadAllLines(file);
@@ -141,7 +136,7 @@ namespace UnityEngine
                     {
                         throw new FormatException(file + ":" + (i + 1) + ": no prefab " + prefab);
                     }
-                    go = (GameObject)Object.Clone(original, parent, false);
+                    go = Object.Clone(original, parent, false);
                     go.name = tokens[0];
                 }
                 else
@@ -185,35 +180,27 @@ namespace UnityEngine
         {
             List<string> tokens = new List<string>();
             StringBuilder sb = new StringBuilder();
-            bool quoted = false, any = false;
-            for (int i = 0; i < line.Length; i++)
+            bool quoted = false;
+            foreach (char ch in line)
             {
-                char ch = line[i];
-                if (quoted && ch == '\\' && i + 1 < line.Length)
-                {
-                    char next = line[++i];
-                    sb.Append(next == 'n' ? '\n' : next);
-                }
-                else if (ch == '"')
+                if (ch == '"')
                 {
                     quoted = !quoted;
-                    any = true;
                 }
                 else if (!quoted && (ch == ' ' || ch == '\t'))
                 {
-                    if (sb.Length > 0 || any)
+                    if (sb.Length > 0)
                     {
                         tokens.Add(sb.ToString());
                     }
                     sb.Clear();
-                    any = false;
                 }
                 else
                 {
                     sb.Append(ch);
                 }
             }
-            if (sb.Length > 0 || any)
+            if (sb.Length > 0)
             {
                 tokens.Add(sb.ToString());
             }
@@ -232,29 +219,13 @@ namespace UnityEngine
                     go.tag = value;
                     break;
                 case "text":
-                    if (go.GetComponent<Text>() != null)
-                    {
-                        go.GetComponent<Text>().text = value;
-                    }
-                    else
-                    {
-                        go.GetComponent<InputField>().text = value;
-                    }
+                    go.GetComponent<Text>().text = value;
                     break;
                 case "isOn":
                     go.GetComponent<Toggle>().isOn = bool.Parse(value);
                     break;
-                case "interactable":
-                    go.GetComponent<Selectable>().interactable = bool.Parse(value);
-                    break;
-                case "value":
-                    go.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
-                    break;
                 case "group":
                     go.GetComponent<Toggle>().group = (ToggleGroup)Reference(root, value, typeof(ToggleGroup));
-                    break;
-                case "sprite":
-                    go.GetComponent<Image>().sprite = Load<Sprite>(value);
                     break;
                 default:
                     int dot = key.IndexOf('.');
@@ -263,75 +234,44 @@ namespace UnityEngine
                     {
                         throw new ArgumentException("no such component on " + go.name);
                     }
-                    SetMember(comp, key.Substring(dot + 1), root, value);
+                    FieldInfo field = comp.GetType().GetField(key.Substring(dot + 1));
+                    if (field == null)
+                    {
+                        throw new ArgumentException("no field " + key.Substring(dot + 1));
+                    }
+                    field.SetValue(comp, Convert(value, field.FieldType, root));
                     break;
             }
         }
 
-        static void SetMember(Component comp, string member, GameObject root, string value)
-        {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = comp.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(member, flags);
-                if (field != null)
-                {
-                    field.SetValue(comp, Convert(value, field.FieldType, root));
-                    return;
-                }
-                PropertyInfo prop = t.GetProperty(member, flags);
-                if (prop != null && prop.CanWrite)
-                {
-                    prop.SetValue(comp, Convert(value, prop.PropertyType, root));
-                    return;
-                }
-            }
-            throw new ArgumentException("no field " + member);
-        }
-
         static object Convert(string value, Type type, GameObject root)
         {
-            bool isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
-            if (type.IsArray || isList)
+            if (type.IsArray)
             {
-                Type elem = isList ? type.GetGenericArguments()[0] : type.GetElementType();
-                string[] parts = value.Length == 0 ? new string[0] : value.Split(',');
-                IList items = isList ? (IList)Activator.CreateInstance(type) : Array.CreateInstance(elem, parts.Length);
+                string[] parts = value.Split(',');
+                Array items = Array.CreateInstance(type.GetElementType(), parts.Length);
                 for (int i = 0; i < parts.Length; i++)
                 {
-                    object item = Convert(parts[i].Trim(), elem, root);
-                    if (isList)
-                    {
-                        items.Add(item);
-                    }
-                    else
-                    {
-                        items[i] = item;
-                    }
+                    items.SetValue(Convert(parts[i].Trim(), type.GetElementType(), root), i);
                 }
                 return items;
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
-                return value.Length == 0 || value == "null" ? null : type == typeof(Sprite) ? Load<Sprite>(value) : Reference(root, value, type);
-            }
-            if (type.IsEnum)
-            {
-                return Enum.Parse(type, value);
+                return Reference(root, value, type);
             }
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
-        // A path from the prefab's root to a GameObject, its Transform or its component of type.
-        static Object Reference(GameObject root, string path, Type type)
+        // A path from the prefab's root to an object's component of type.
+        static Component Reference(GameObject root, string path, Type type)
         {
-            Transform t = path == "." ? root.transform : root.transform.Find(path);
-            GameObject go = t != null ? t.gameObject : Load<GameObject>(path);
-            if (go == null)
+            Transform t = root.transform.Find(path);
+            if (t == null)
             {
                 throw new ArgumentException("no object at " + path);
             }
-            Object found = type.IsAssignableFrom(typeof(GameObject)) ? go : go.GetComponent(type);
+            Component found = t.gameObject.GetComponent(type);
             if (found == null)
             {
                 throw new ArgumentException("no " + type.Name + " on " + path);
@@ -339,7 +279,7 @@ namespace UnityEngine
             return found;
         }
 
-        // A component class by short or full name, from this assembly or one that references it.
+        // A component class by short name, from this assembly or one that references it.
         static Type ComponentType(string name, string where)
         {
             Type found;
@@ -356,7 +296,7 @@ namespace UnityEngine
             {
                 foreach (Type t in a.GetTypes())
                 {
-                    if (typeof(Component).IsAssignableFrom(t) && (t.Name == name || t.FullName == name))
+                    if (typeof(Component).IsAssignableFrom(t) && t.Name == name)
                     {
                         return types[name] = t;
                     }

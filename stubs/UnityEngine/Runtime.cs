@@ -4,14 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using System.Threading;
 
 namespace UnityEngine
 {
     public enum LogType
     {
         Error = 0,
-        Warning = 2,
         Log = 3,
         Exception = 4
     }
@@ -19,8 +17,6 @@ namespace UnityEngine
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        [ThreadStatic] static bool raising;
 
         public static event LogCallback logMessageReceived;
 
@@ -35,23 +31,11 @@ namespace UnityEngine
             Console.WriteLine("[OpenURL] " + url);
         }
 
-        // Raised on the main thread only, and not again from inside a handler.
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            LogCallback handlers = logMessageReceived;
-            int main = Engine.mainThread;
-            if (handlers == null || raising || (main != -1 && main != Thread.CurrentThread.ManagedThreadId))
+            if (logMessageReceived != null)
             {
-                return;
-            }
-            raising = true;
-            try
-            {
-                handlers(condition, stackTrace, type);
-            }
-            finally
-            {
-                raising = false;
+                logMessageReceived(condition, stackTrace, type);
             }
         }
 
@@ -64,16 +48,6 @@ namespace UnityEngine
     // Written to standard error, and raised as Application.logMessageReceived.
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Write(LogType.Log, message + "", "");
-        }
-
-        public static void LogWarning(object message)
-        {
-            Write(LogType.Warning, message + "", "");
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, message + "", Environment.StackTrace);
@@ -86,7 +60,7 @@ namespace UnityEngine
 
         static void Write(LogType type, string text, string stackTrace)
         {
-            Console.Error.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
+            Console.Error.WriteLine(type + ": " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
             Application.RaiseLog(text, stackTrace, type);
         }
     }

@@ -20,16 +20,14 @@ namespace UnityEngine
             get { return parentTransform; }
         }
 
-        public void SetParent(Transform parent, bool worldPositionStays = true)
+        // Keeps the world position and scale, as Unity's SetParent(parent) does.
+        public void SetParent(Transform parent)
         {
             Vector3 pos = position;
             Vector3 scale = lossyScale;
             Attach(parent);
-            if (worldPositionStays)
-            {
-                position = pos;
-                localScale = Divide(scale, parent != null ? parent.lossyScale : new Vector3(1f, 1f, 1f));
-            }
+            position = pos;
+            localScale = Divide(scale, parent != null ? parent.lossyScale : new Vector3(1f, 1f, 1f));
             Engine.Refresh(gameObject);
         }
 
@@ -99,7 +97,7 @@ namespace UnityEngine
             if (siblings != null)
             {
                 siblings.Remove(this);
-                siblings.Insert(System.Math.Max(0, System.Math.Min(index, siblings.Count)), this);
+                siblings.Insert(System.Math.Min(index, siblings.Count), this);
             }
         }
 

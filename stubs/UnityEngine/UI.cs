@@ -62,11 +62,6 @@ namespace UnityEngine.UI
         {
             get { return GetComponent<Image>(); }
         }
-
-        public bool IsInteractable()
-        {
-            return m_Interactable;
-        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -79,7 +74,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && IsInteractable())
+            if (isActiveAndEnabled && interactable)
             {
                 onClick.Invoke();
             }
@@ -125,7 +120,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && IsInteractable())
+            if (isActiveAndEnabled && interactable)
             {
                 isOn = !isOn;
             }
@@ -198,7 +193,6 @@ namespace UnityEngine.UI
             if (!AnyTogglesOn() && toggles.Count != 0)
             {
                 toggles[0].isOn = true;
-                NotifyToggleOn(toggles[0]);
             }
             Toggle first = toggles.Find(t => t.isOn);
             foreach (Toggle t in toggles.ToArray())
@@ -213,14 +207,13 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float minValue = 0f;
-        public float maxValue = 1f;
         [SerializeField] float m_Value;
 
+        // From 0 to 1 (Unity's default range).
         public float value
         {
             get { return m_Value; }
-            set { m_Value = value < minValue ? minValue : value > maxValue ? maxValue : value; }
+            set { m_Value = value < 0f ? 0f : value > 1f ? 1f : value; }
         }
     }
 
