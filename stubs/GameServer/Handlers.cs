@@ -70,17 +70,10 @@ namespace GameServer
             return new Dbase { { "ticket", Guid.NewGuid().ToString("N") }, { "guid", account } };
         }
 
-        // {account, channel}: clears the profile (IProfile.Clear) and every hero, skill, item and shop.
+        // {account, channel}: an empty player (no profile fields, heroes, skills, items or shops).
         Dbase AccountReset(RpcConnection conn, Dbase args)
         {
-            player.Profile.Clear();
-            foreach (Container c in parts)
-            {
-                foreach (Entity e in new List<Entity>(c.Values))
-                {
-                    c.Remove(e.Index);
-                }
-            }
+            player = new PlayerData();
             return null;
         }
 
@@ -138,15 +131,10 @@ namespace GameServer
         {
             Hero h = GetHero(args.QueryString("token"));
             Need(h.HasEquips(), "没有可卸下的装备");
-            List<object> tokens = new List<object>(h.Equip.Values);
             h.ClearEquip();
-            foreach (object t in tokens)
+            foreach (Stuff st in player.StuffMgr.Values)
             {
-                Stuff st = player.StuffMgr.Query(t as string) as Stuff;
-                if (st != null)
-                {
-                    st.htoken = string.Empty;
-                }
+                st.htoken = st.htoken == h.Token ? string.Empty : st.htoken;
             }
             return null;
         }

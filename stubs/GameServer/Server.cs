@@ -30,8 +30,7 @@ namespace GameServer
         delegate Dbase Handler(RpcConnection conn, Dbase args);
 
         readonly string savePath;
-        readonly PlayerData player;
-        readonly List<Container> parts;
+        PlayerData player;
         // Saved beside the player's parts: redeem codes {key: {"bonus": "type,num,para;...", "used": bool}}
         // and the chat messages [{name, text, time}].
         readonly Dbase codes;
@@ -52,15 +51,7 @@ namespace GameServer
             }
             this.savePath = savePath;
             Dbase save = Dbase.FromJson(File.ReadAllText(savePath));
-            player = new PlayerData();
-            parts = new List<Container> { player.HeroMgr, player.SkillMgr, player.StuffMgr, player.GetShop(0), player.GetShop(1), player.GetShop(2) };
-            // Filled part by part, as PlayerData.Load does but without raising the client's sync
-            // routines (a test runs client and server in one process).
-            player.Profile.Refresh(save.Query<Dbase>(player.Profile.RefreshKey));
-            foreach (Container c in parts)
-            {
-                c.Refresh(save.Query<Dbase>(c.RefreshKey), true, null);
-            }
+            player = PlayerData.Load(save);
             codes = save.Query<Dbase>("codes") ?? new Dbase();
             chat = save.QueryList<object>("chat") ?? new List<object>();
             Register();
@@ -154,35 +145,38 @@ namespace GameServer
         }
 
         // The refresh records ({rKey, rInfo}) of the profile fields and entities that differ from
-        // the snapshot, removed ones included.
+        // the snapshot, removed ones (null) included.
         List<Dbase> Changes(Dictionary<string, string> before)
         {
-            Dictionary<string, string> after = Snapshot();
-            Dictionary<string, List<string>> byKey = new Dictionary<string, List<string>>();
-            HashSet<string> names = new HashSet<string>(before.Keys);
-            names.UnionWith(after.Keys);
-            foreach (string name in names)
-            {
-                string a, b;
-                before.TryGetValue(name, out a);
-                after.TryGetValue(name, out b);
-                if (a == b)
-                {
-                    continue;
-                }
-                int cut = name.IndexOf('/');
-                string key = name.Substring(0, cut);
-                if (!byKey.ContainsKey(key))
-                {
-                    byKey[key] = new List<string>();
-                }
-                byKey[key].Add(name.Substring(cut + 1));
-            }
             List<Dbase> lst = new List<Dbase>();
-            foreach (KeyValuePair<string, List<string>> kv in byKey)
+            foreach (Dbase part in player.GetRefreshDbs())
             {
-                Container c = parts.Find(x => x.RefreshKey == kv.Key);
-                lst.Add(c == null ? player.Profile.GetRefreshDb(kv.Value.ToArray()) : c.GetRefreshDb(kv.Value.ToArray()));
+                string prefix = part.QueryString("rKey") + "/";
+                Dbase info = new Dbase();
+                foreach (string name in before.Keys)
+                {
+                    if (name.StartsWith(prefix))
+                    {
+                        info[name.Substring(prefix.Length)] = null;
+                    }
+                }
+                foreach (KeyValuePair<string, object> kv in part.Query<Dbase>("rInfo"))
+                {
+                    string a;
+                    if (before.TryGetValue(prefix + kv.Key, out a) && a == JsonConvert.SerializeObject(kv.Value))
+                    {
+                        info.Remove(kv.Key);
+                    }
+                    else
+                    {
+                        info[kv.Key] = kv.Value;
+                    }
+                }
+                if (info.Count > 0)
+                {
+                    part["rInfo"] = info;
+                    lst.Add(part);
+                }
             }
             return lst;
         }
@@ -411,7 +405,7 @@ namespace GameServer
             {
                 st.htoken = st.htoken == h.Token ? string.Empty : st.htoken;
             }
-            foreach (Skill s in new List<Skill>(player.SkillMgr.GetSkillList()))
+            foreach (Skill s in player.SkillMgr.GetSkillList())
             {
                 s.htoken = s.htoken == h.Token ? string.Empty : s.htoken;
             }

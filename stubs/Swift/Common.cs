@@ -57,7 +57,8 @@ namespace Swift.Common
             get { return Volatile.Read(ref closed) == 0; }
         }
 
-        // Nothing is delivered (frames nor loss) until this is set; clearing it holds frames back.
+        // Nothing is read (so no frame nor loss is raised) until this is set; clearing it stops
+        // reading before the next frame.
         public bool CanReceive
         {
             get { return receiveGate.IsSet; }
@@ -168,7 +169,6 @@ namespace Swift.Common
                         break;
                     }
                     Dbase frame = Dbase.FromJson(Encoding.UTF8.GetString(body));
-                    receiveGate.Wait();
                     if (!IsConnected)
                         return;
                     Dispatch(frame);

@@ -45,10 +45,9 @@ namespace Swift
             get { return entities.Count; }
         }
 
+        // Overridden by the model's containers, which call base; nothing here calls it.
         public virtual void Init()
         {
-            foreach (Entity e in entities.Values)
-                e.Init();
         }
 
         // null for an unknown, null or empty key.
@@ -58,7 +57,7 @@ namespace Swift
             return !string.IsNullOrEmpty(key) && entities.TryGetValue(key, out e) ? e : null;
         }
 
-        public void Add(Entity e)
+        void Add(Entity e)
         {
             entities[e.Index] = e;
         }
@@ -76,21 +75,12 @@ namespace Swift
             return e;
         }
 
-        // {"rKey": RefreshKey, "rInfo": {index: record, or null for an index no longer here}};
-        // every entity when no index is given.
-        public Dbase GetRefreshDb(params string[] indexes)
+        // {"rKey": RefreshKey, "rInfo": {index: record}} of every entity.
+        public Dbase GetRefreshDb()
         {
             Dbase info = new Dbase();
-            if (indexes.Length == 0)
-            {
-                foreach (Entity e in entities.Values)
-                    info[e.Index] = e.GetReadOnlyDbase();
-            }
-            foreach (string index in indexes)
-            {
-                Entity e = Query(index);
-                info[index] = e == null ? null : e.GetReadOnlyDbase();
-            }
+            foreach (Entity e in entities.Values)
+                info[e.Index] = e.GetReadOnlyDbase();
             Dbase db = new Dbase();
             db["rKey"] = RefreshKey;
             db["rInfo"] = info;
@@ -139,7 +129,7 @@ namespace Swift
     public class Entity : DataObject
     {
         public Entity(Container container, string index, Dbase db, bool isDirty)
-            : base(container == null ? null : container.Domain, index, db, isDirty)
+            : base(container.Domain, index, db, isDirty)
         {
         }
 

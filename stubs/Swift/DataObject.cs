@@ -60,11 +60,11 @@ namespace Swift.Lib
         readonly Dbase db;
         readonly Dictionary<string, Action<object, object>> listeners = new Dictionary<string, Action<object, object>>();
 
+        // isDirty is taken for the call form; nothing reads it.
         public DataObject(IDataDomain domain, string index, Dbase db, bool isDirty)
         {
             this.domain = domain;
             Index = index;
-            IsDirty = isDirty;
             this.db = db ?? new Dbase();
             foreach (string key in new List<string>(this.db.Keys))
                 this.db[key] = Normalize(this.db[key]);
@@ -72,10 +72,7 @@ namespace Swift.Lib
 
         public string Index { get; private set; }
 
-        // Set by the constructor's isDirty and by every change.
-        public bool IsDirty { get; set; }
-
-        // Run by the owner once the object is built; derived classes set up their state here.
+        // Overridden by the model's objects, which call base; nothing here calls it.
         public virtual void Init()
         {
         }
@@ -155,7 +152,6 @@ namespace Swift.Lib
             if (!changed)
                 return false;
             db[key] = value;
-            IsDirty = true;
             Action<object, object> cb;
             if (listeners.TryGetValue(key, out cb) && cb != null)
                 cb(old, value);

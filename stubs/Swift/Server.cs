@@ -22,7 +22,7 @@ namespace Swift.Server
 
     public static class RpcResponseUtil
     {
-        // Transport and rule failures share the one errType, so both checks are the same test.
+        // Every failure has a non-zero errType, so both checks are the same test.
         public static bool IsSuccess(Dbase res)
         {
             return res != null && res.QueryInt("errType") == (int)RpcRequestErrType.Success;
