@@ -102,7 +102,8 @@ namespace UnityEngine
         }
 
         // "A/B/C": A is the first active object of that name in the scene (roots first, then
-        // breadth-first), B and C are child names; a trailing "(Clone)" is ignored.
+        // breadth-first), B and C are child names; a trailing "(Clone)" is ignored. "B#2" is the
+        // second active child named B, in the order Dump lists them.
         public static GameObject Find(string path)
         {
             string[] parts = path.Trim('/').Split('/');
@@ -125,8 +126,10 @@ namespace UnityEngine
             }
             for (int i = 1; i < parts.Length && t != null; i++)
             {
-                string part = parts[i];
-                t = t.children.Find(c => SameName(c.name, part) && c.gameObject.activeSelf) ?? t.children.Find(c => SameName(c.name, part));
+                string[] part = parts[i].Split('#');
+                int n = part.Length > 1 ? int.Parse(part[1]) : 1;
+                List<Transform> named = t.children.FindAll(c => SameName(c.name, part[0]) && c.gameObject.activeSelf);
+                t = named.Count >= n ? named[n - 1] : n == 1 ? t.children.Find(c => SameName(c.name, part[0])) : null;
             }
             return t != null ? t.gameObject : null;
         }
