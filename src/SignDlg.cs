@@ -26,6 +26,7 @@ public class SignDlg : MonoBehaviour
         {
             SetData();
         });
+        GetComponent<UICtrlPair>().GetCtrlComponent<Button>("CloseBtn").onClick.AddListener(() => gameObject.SetActive(false));
     }    
 
     public void SetData()

@@ -283,6 +283,12 @@ public class HeroScreensTests
             Click("MainDlg/btnhero");
             // h5 by its free skill, h1 by the free helmet, h2 by neither; h3 is fourth.
             Assert.Equal("h5* h1* h2 h3 h4", Heroes());
+            // h1 takes off its armour: h2 dots for it on the same push.
+            Click("DlgHeroList/goList/tsContent/HeroItem#2/frame");
+            Click("heroequip/e2/btn");
+            Click("DlgEquipInfo/btntakeoff");
+            Until(() => !Used("e2"));
+            Assert.Equal("h5* h1* h2* h3 h4", Heroes());
 
             OpenHero("camp1");
             Assert.True(Shown("heroequip/e3/btn/redpoint"));

@@ -115,6 +115,7 @@ public class MainDialogsTests
             Assert.Equal("2", TapForBonus("Day3/GetBtn"));
             Assert.Equal(14, P.Sign);
             Assert.False(TestGame.Shown("btnSign/redpoint"));
+            Assert.True(Engine.Click("SignDlg/CloseBtn") && !TestGame.Shown("SignDlg"));
         }
     }
 

@@ -45,11 +45,13 @@ namespace DraroTia
         }
 
         /// <summary>
-        /// Applies [{rKey, rInfo}, ...] to the part of each rKey and raises the player sync (type 0)
-        /// for every object that changed. With full, entities missing from rInfo are removed.
+        /// Applies [{rKey, rInfo}, ...] to the part of each rKey, then raises the player sync (type 0)
+        /// for every object that changed, so each routine sees all parts of the refresh applied.
+        /// With full, entities missing from rInfo are removed.
         /// </summary>
         public void ApplyRefresh(IEnumerable refresh, bool full)
         {
+            List<System.Action> syncs = new List<System.Action>();
             foreach (Dbase item in refresh)
             {
                 string key = item.QueryString("rKey");
@@ -59,16 +61,17 @@ namespace DraroTia
                     Dbase changed = Profile.Refresh(info);
                     if (changed.Count > 0)
                     {
-                        IDirtyObject.RaiseSync(0, Profile, Profile.GetDbase(), changed);
+                        syncs.Add(() => IDirtyObject.RaiseSync(0, Profile, Profile.GetDbase(), changed));
                     }
                     continue;
                 }
                 Container c = parts.Find(x => x.RefreshKey == key);
                 if (c != null)
                 {
-                    c.Refresh(info, full, (d, props, changed) => IDirtyObject.RaiseSync(0, d, props, changed));
+                    c.Refresh(info, full, (d, props, changed) => syncs.Add(() => IDirtyObject.RaiseSync(0, d, props, changed)));
                 }
             }
+            syncs.ForEach(raise => raise());
         }
 
         /// <summary>
