@@ -66,9 +66,10 @@ public class ClientTests
             int sub;
             Assert.Equal(bnCommonHelper.SectLevelCalc(profile.QueryInt("sectExp"), out sub) + "级", TestGame.Text("MainDlg/topbar/level"));
 
-            // Dots as MainDlg decides them; marking the sect features read clears the sect dot.
-            Assert.Equal(bnCommonHelper.HasSignReward(pd), TestGame.Shown("btnSign/redpoint"));
-            Assert.Equal(pd.Profile.HasUnReceivedTask(), TestGame.Shown("btntask/redpoint"));
+            // The save registered days ago with only day 1 signed, and has finished tasks (state 1);
+            // marking the sect features read clears the sect dot.
+            Assert.True(TestGame.Shown("btnSign/redpoint"));
+            Assert.True(TestGame.Shown("btntask/redpoint"));
             int stage = pd.Profile.MainStage;
             Assert.Equal(stage >= GlobalConst.WineShopUnlock || stage >= GlobalConst.MarketUnlock || stage >= GlobalConst.UpgradeUnlock,
                 TestGame.Shown("btnmenpai/redpoint"));

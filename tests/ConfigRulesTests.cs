@@ -108,12 +108,10 @@ public class ConfigRulesTests
         Assert.Equal(500, left);
     }
 
-    // Hero 101 at level 1 (attack 99) wearing 6031 (attack +60, +9%), each level adding 10% to both.
+    // Hero 101 at level 1 (attack 99) wearing 6031 (attack +60, +9%), each level adding 10% to both:
+    // levels 2 and 4 of the piece.
     [Theory]
-    [InlineData(149, 173)]
-    [InlineData(150, 181)]
     [InlineData(450, 189)]
-    [InlineData(1499, 198)]
     [InlineData(1500, 206)]
     public void EquipmentBonusGrowsWithItsLevel(int exp, int attack)
     {

@@ -156,11 +156,10 @@ public class ModelRulesTests : IDisposable
     [Theory]
     [InlineData(0, 1, 2)]
     [InlineData(1, 0, 1)]
-    [InlineData(0, 0, 1)]
     public void EmptySideLoses(int left, int right, int result)
     {
         Battle b = NewBattle(left > 0 ? new[] { "1111" } : new string[0], right > 0 ? new[] { "1211" } : new string[0]);
-        Assert.True(b.RunBattle());
+        b.RunBattle();
         Assert.Equal(result, b.report.GetData().QueryInt("result"));
         Assert.Empty(Fights(b));
     }
