@@ -606,8 +606,9 @@ public class DlgHeroInfo : MonoBehaviour
 
 	void OnBeginGrow(PointerEventData pd) //按下后一直升级
 	{
-		// Each press starts a new coroutine; an older one still waiting out its 0.3 s sees Growing
-		// true again and keeps running too.
+		// Each press starts a new coroutine; an older one still waiting out its 0.3 s is stopped
+		// first, so only one repeats.
+		StopAllCoroutines();
 		Growing = true;
 		StartCoroutine(grow());
 	}

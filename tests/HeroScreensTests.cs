@@ -82,10 +82,18 @@ public class HeroScreensTests
     {
         using (new TestGame())
         {
-            // Holding: a level each 0.3 s (replies waited for) up to 10; 11 costs dust: confirm.
+            // A tap, and a new press within 0.3 s: the tap's repeat stops, so nothing more is sent
+            // at 0.3 s from the first press.
             OpenHero("camp2");
             Assert.True(Engine.Press(D + "btnuplevel"));
-            for (int lv = 7; lv <= 11; lv++)
+            Engine.Step(0.2f);
+            Engine.Release(D + "btnuplevel");
+            Until(() => T("heroprop/level/val") == "7", 0);
+            Assert.True(Engine.Press(D + "btnuplevel"));
+            Engine.Step(0.2f);
+            Assert.False(TestGame.StepUntil(() => T("heroprop/level/val") != "7", 0.3, 0));
+            // Holding: a level each 0.3 s (replies waited for) up to 10; 11 costs dust: confirm.
+            for (int lv = 8; lv <= 11; lv++)
             {
                 Engine.Step(0.3f);
                 Until(() => T("heroprop/level/val") == Math.Min(lv, 10).ToString() && Shown("DlgHeroGradeUpConfirm") == (lv > 10), 0);
@@ -108,7 +116,8 @@ public class HeroScreensTests
             Assert.Equal("12 2952 240 286 拳掌 84 170 101", string.Join(" ", Array.ConvertAll(props, p => T("heroprop/" + p + "/val"))));
             Assert.Equal("战斗力：2385 气海：10级（MAX） 2400/42000", T(D + "score") + " " + T(D + "skill_grade") + " " + T("costsilver/val"));
 
-            // A tap: one level, a tip of the changes.
+            // A tap: one level, a tip of the changes (the first tap's tip gone).
+            Until(() => !Shown("TipBox"));
             Click(D + "btnuplevel");
             Until(() => T("heroprop/level/val") == "13");
             Assert.Equal("生命+79 攻击+7 防御+7 身法+3 筋骨+5 内力+2", Regex.Replace(T("TipBox/Msg"), "<[^>]+>", "").Replace('\n', ' '));

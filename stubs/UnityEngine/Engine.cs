@@ -359,7 +359,7 @@ namespace UnityEngine
             return co;
         }
 
-        static void StopCoroutines(MonoBehaviour mb)
+        internal static void StopCoroutines(MonoBehaviour mb)
         {
             foreach (Coroutine co in coroutines)
             {
