@@ -37,7 +37,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
     private Vector3[] slotPos;
 
     /// <summary>
-    /// Stored from SetData but not read anywhere in this class.
+    /// Set from SetData; false keeps slots 2 and 3 from being swapped by dragging.
     /// </summary>
     private bool canExchaged;
 
@@ -211,7 +211,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         {
             // Any drop of slot 2 or 3 onto another object tagged SkillSlot sends the same swap
             // request, which names only the hero.
-            if (target != this.tss2 && target.tag == "SkillSlot")
+            if (this.canExchaged && target != this.tss2.gameObject && target.tag == "SkillSlot")
             {
                 this.ExchageSkill();
             }
@@ -222,7 +222,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         dc = this.tss3.GetComponent<DropCtrl>();
         dc.onBatHeroDrop = delegate(GameObject target)
         {
-            if (target != this.tss3 && target.tag == "SkillSlot")
+            if (this.canExchaged && target != this.tss3.gameObject && target.tag == "SkillSlot")
             {
                 this.ExchageSkill();
             }

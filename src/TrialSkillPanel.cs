@@ -140,9 +140,8 @@ public class TrialSkillPanel : MonoBehaviour
         DropCtrl dropCtrl = tss1.gameObject.GetComponent<DropCtrl>();
         dropCtrl.onBatHeroDrop = delegate (GameObject target)
         {
-            // target is compared with a Transform, so the comparison can't exclude the same slot;
-            // a self-drop swaps a slot with itself, which changes nothing.
-            if (target != tss1 && target.tag == "SkillSlot")
+            // A slot dropped onto itself is skipped.
+            if (target != tss1.gameObject && target.tag == "SkillSlot")
             {
                 this.Swap(target, tss1.gameObject);
             }
@@ -156,7 +155,7 @@ public class TrialSkillPanel : MonoBehaviour
         dropCtrl = tss2.gameObject.GetComponent<DropCtrl>();
         dropCtrl.onBatHeroDrop = delegate (GameObject target)
         {
-            if (target != tss2 && target.tag == "SkillSlot")
+            if (target != tss2.gameObject && target.tag == "SkillSlot")
             {
                 this.Swap(target, tss2.gameObject);
             }
@@ -170,7 +169,7 @@ public class TrialSkillPanel : MonoBehaviour
         dropCtrl = tss3.gameObject.GetComponent<DropCtrl>();
         dropCtrl.onBatHeroDrop = delegate (GameObject target)
         {
-            if (target != tss3 && target.tag == "SkillSlot")
+            if (target != tss3.gameObject && target.tag == "SkillSlot")
             {
                 this.Swap(target, tss3.gameObject);
             }
