@@ -124,11 +124,11 @@ public class DlgItemInfo : MonoBehaviour
             return;
         }
         // ShowInfo resets the use buttons from the callbacks, so the usability check below has to
-        // be reapplied after it.
+        // be reapplied after it; without a use callback (buy or info mode) they stay hidden.
         ShowInfo();
 
         DraroTia.Stuff stuff = (DraroTia.Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itag);
-        bool canUse = stuff.stInfo.usable == 1;
+        bool canUse = OnUseEvent != null && stuff.stInfo.usable == 1;
         this.btnUse.gameObject.SetActive(canUse);
         this.btnBatchUse.gameObject.SetActive(canUse);
         if (canUse)

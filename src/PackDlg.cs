@@ -25,9 +25,9 @@ public class PackDlg : MonoBehaviour
 
     /// <summary>
     /// Type filter last applied by a tab; a list holding 0 shows every type. Reused to rebuild the
-    /// list after a use that needs a reload.
+    /// list after a use that needs a reload. Starts as All, the tab that may already be on.
     /// </summary>
-    List<int> CurFilter;
+    List<int> CurFilter = new List<int>(new int[] { 0 });
 
     // Use this for initialization
     void Awake()

@@ -177,6 +177,22 @@ public class MainDialogsTests
             Assert.Equal("上古宝匣 消耗品 1", TestGame.Text("txtname") + " " + TestGame.Text("txttype") + " " + TestGame.Text("txtnum"));
             Assert.Equal("上古流传的宝匣。\n开启可得元宝与一件绝品武器。", TestGame.Text("txtguide"));
             Assert.True(TestGame.Shown("btnuse") && TestGame.Shown("btnbatchuse") && !TestGame.Shown("btnbuy"));
+
+            // In info mode a refresh shows no use buttons, as they have no callbacks.
+            DlgItemInfo info = Engine.Find("DlgItemInfo").GetComponent<DlgItemInfo>();
+            info.SetData_Info(2002, "i3");
+            info.RefreshData_Ins("i3");
+            Assert.False(TestGame.Shown("btnuse") || TestGame.Shown("btnbatchuse"));
+        }
+
+        // On the All tab as the bag opens (no tab event), an item reward rebuilds the list.
+        using (TestGame g = Game())
+        {
+            Engine.Click("btnbag");
+            TapCell(2002);
+            Assert.Equal("元宝 100 1", TapForBonus("btnuse"));
+            Assert.Equal("1001,1002,2001,3001,4001,5001,6051,6052,6031,6014", Bag());
+            Assert.DoesNotContain("Exception", File.ReadAllText(Path.Combine(g.DataDir, "game.log")));
         }
     }
 
