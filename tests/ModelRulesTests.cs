@@ -199,6 +199,8 @@ public class ModelRulesTests : IDisposable
         Set(b.lstRightHero[0], 1, 4201, energy: 450);
         b.RunBattle();
         Assert.Equal("1=400 2=475 2=500 1=0 2=450 1=50 2=500 1=75 1=175 2=0", Trace(b, 3, "energy"));
+        // A buff with no config is refused.
+        Assert.Throws<Exception>(() => b.AddBuff(b.lstRightHero[0], 9999));
     }
 
     // Hero 103 (rank 3, skill grade 4) with groups 5, 22, 36: combo odds 200/(200+400) and
@@ -236,6 +238,8 @@ public class ModelRulesTests : IDisposable
     // Proc by roll (<= 70): base 111 at 200% or 100%.
     [InlineData(2401, 70, false, 1000, 1, "2-212")]
     [InlineData(2401, 71, false, 1000, 1, "2-101")]
+    // Grade 9 of another (roll <= 95): base 100 at 250%, as at grade 8.
+    [InlineData(2509, 95, false, 1000, 1, "2-240")]
     // Every third cast at 200%, ignoring defence.
     [InlineData(3501, 0, false, 1000, 3, "2-90 2-90 2-200")]
     // 210% on a slowed foe, until the 2-round slow runs out.

@@ -367,7 +367,7 @@ namespace DraroTia.Battle
             BuffInfo buff = ConfigMgr.Instance.GetBuffInfo(buffID);
             if (buff == null)
             {
-                new Exception(string.Format("找不到BuffID={0}", buffID));
+                throw new Exception(string.Format("找不到BuffID={0}", buffID));
             }
 
             Buff res = buffmgr.AddBuff(buffID, null, hero);

@@ -16,13 +16,13 @@ namespace DraroTia.Battle
         {
             SetParams();
             int extra;
-            // Only grades 7 and 8 raise the heavy-blow factor, to 225 and 250. Every other grade,
-            // 9 and 10 included, uses 200.
+            // Grade 7 raises the heavy-blow factor to 225, grade 8 and above to 250; lower grades
+            // use 200.
             if(info.grade == 7)
             {
                 extra = 225;
             }
-            else if(info.grade == 8)
+            else if(info.grade >= 8)
             {
                 extra = 250;
             }
