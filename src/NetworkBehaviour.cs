@@ -47,8 +47,8 @@ public class NetworkBehaviour : UnityEngine.MonoBehaviour
     public static NetworkBehaviour Instance { get; private set; }
 
     /// <summary>
-    /// Subscribes to static RpcConnection events, so the last instance to wake becomes Instance,
-    /// and its handlers stay attached because nothing here unsubscribes them.
+    /// Subscribes to static RpcConnection events, and the last instance to wake becomes Instance;
+    /// OnDestroy unsubscribes them.
     /// </summary>
     protected virtual void Awake()
     {   
@@ -58,6 +58,13 @@ public class NetworkBehaviour : UnityEngine.MonoBehaviour
         RpcConnection.OnMsgArrived += this._OnRpcRequest;
         RpcConnection.OnResponseArrived += this._OnRpcResponse;
         Instance = this;
+    }
+
+    protected virtual void OnDestroy()
+    {
+        RpcConnection.OnConnectionLost -= this._OnConnectionLost;
+        RpcConnection.OnMsgArrived -= this._OnRpcRequest;
+        RpcConnection.OnResponseArrived -= this._OnRpcResponse;
     }
 
 	/// <summary>
@@ -315,12 +322,15 @@ public class RpcClient
 	//GM 调用 单机用 直接调用Game服务器
 	public void Post(ushort reqID, Dbase args)
 	{
-		this.Conn.SendMessage(reqID, args, true);
+		if (this.Conn != null)
+			this.Conn.SendMessage(reqID, args, true);
 	}
 
+    // Without a connection nothing is sent, and the request times out.
     public void SendMessage(int cookie, ushort reqID, Dbase args)
     {
-        this.Conn.SendMessage(cookie, reqID, args, true);
+        if (this.Conn != null)
+            this.Conn.SendMessage(cookie, reqID, args, true);
     }
 
     public void SetMaxSendPktLen(int len)

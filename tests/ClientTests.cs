@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using Swift.Common;
 using Swift.Lib;
 using DraroTia;
 using DraroTia.Business;
@@ -21,6 +23,12 @@ public class ClientTests
             Assert.True(NetworkBehaviour.Instance != null);
             Assert.True(TestGame.Shown("DlgLogin/btnLogin"));
             Assert.NotNull(ABResMgr.LoadMainAsset<GameObject>("HeroItem"));
+
+            // Destroyed, the network object stops listening to the connections' events.
+            UnityEngine.Object.Destroy(NetworkBehaviour.Instance.gameObject);
+            Engine.Step();
+            foreach (string evt in new[] { "OnConnectionLost", "OnMsgArrived", "OnResponseArrived" })
+                Assert.Null(typeof(RpcConnection).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
         }
     }
 
@@ -48,6 +56,8 @@ public class ClientTests
             Assert.True(TestGame.StepUntil(() => TestGame.Shown("TipBox")));
             Assert.StartsWith("连接服务器失败", TestGame.Text("TipBox/Msg"));
             Assert.True(TestGame.Shown("DlgLogin"));
+            // A request on a client with no connection is not sent; it times out.
+            NetworkBehaviour.Instance.SendAsyn(new RpcClient(), 1, new Dbase(), r => { });
             Engine.Wait(2.5f);
             Assert.False(TestGame.Shown("TipBox"));
         }

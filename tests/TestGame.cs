@@ -3,12 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
-using Swift.Common;
 using Swift.Lib;
 using Xunit;
 
@@ -30,9 +28,6 @@ public sealed class TestGame : IDisposable
     public TestGame(bool withServer = true, bool login = true, Action<Dbase> editSave = null)
     {
         Engine.Reset();
-        // Network objects of an earlier test are gone; their handlers must not see this test's messages.
-        foreach (string evt in new[] { "OnConnectionLost", "OnMsgArrived", "OnResponseArrived" })
-            typeof(RpcConnection).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 
         DataDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
