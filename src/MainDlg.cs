@@ -172,7 +172,7 @@ public class MainDlg : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the profile listeners and the sync routine are unregistered here.
+    /// The profile listeners, the sync routine and the event listeners are unregistered here.
     /// </summary>
     private void OnDestroy()
     {
@@ -184,6 +184,7 @@ public class MainDlg : MonoBehaviour
         PlayerMgr.Instance.Player.Profile.RemoveListener("mstage", OnMainStageChanged);
 
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        EventSystemManager.Instance.RemoveListeners(this);
     }
     // Start is called before the first frame update
     void Start()

@@ -29,6 +29,11 @@ public class SignDlg : MonoBehaviour
         GetComponent<UICtrlPair>().GetCtrlComponent<Button>("CloseBtn").onClick.AddListener(() => gameObject.SetActive(false));
     }    
 
+    private void OnDestroy()
+    {
+        EventSystemManager.Instance.RemoveListeners(this);
+    }
+
     public void SetData()
     {
         for(int i = 0; i < ctrls.Length; ++i)

@@ -5,8 +5,9 @@ using Swift.Lib;
 namespace Game
 {
     /// <summary>
-    /// Events by name: screens listen with AddListener, others raise them with Execute. Nobody
-    /// removes a listener, so one whose screen was destroyed is dropped when next raised.
+    /// Events by name: screens listen with AddListener, others raise them with Execute, and remove
+    /// theirs at destroy with RemoveListeners; a listener whose screen was destroyed is also dropped
+    /// when next raised.
     /// </summary>
     public class EventSystemManager
     {
@@ -19,6 +20,21 @@ namespace Game
             Action<Dbase> cbs;
             listeners.TryGetValue(evt, out cbs);
             listeners[evt] = cbs + cb;
+        }
+
+        // Removes every listener that owner's methods (or lambdas over its members) added.
+        public void RemoveListeners(object owner)
+        {
+            foreach (string evt in new List<string>(listeners.Keys))
+            {
+                if (listeners[evt] == null)
+                    continue;
+                foreach (Action<Dbase> cb in listeners[evt].GetInvocationList())
+                {
+                    if (cb.Target == owner)
+                        listeners[evt] -= cb;
+                }
+            }
         }
 
         public void Execute(string evt, Dbase args = null)
