@@ -72,7 +72,7 @@ public class ConfigRulesTests
     public void LevelsFromExpAtAndAroundEachStep()
     {
         int left;
-        // Sect steps are paid only by more exp than they cost.
+        // Sect steps are paid by exp equal to their cost, as equipment steps are.
         int[] sect = { 100, 200, 300, 500, 800, 1200, 1700, 2300, 3000, 4000 };
         int total = 0;
         for (int g = 1; g <= sect.Length; g++)
@@ -81,8 +81,8 @@ public class ConfigRulesTests
             total += sect[g - 1];
             Assert.Equal(g - 1, bnCommonHelper.SectLevelCalc(total - 1, out left));
             Assert.Equal(sect[g - 1] - 1, left);
-            Assert.Equal(g - 1, bnCommonHelper.SectLevelCalc(total, out left));
-            Assert.Equal(sect[g - 1], left);
+            Assert.Equal(g, bnCommonHelper.SectLevelCalc(total, out left));
+            Assert.Equal(0, left);
             Assert.Equal(g, bnCommonHelper.SectLevelCalc(total + 1, out left));
             Assert.Equal(1, left);
         }

@@ -254,9 +254,9 @@ namespace DraroTia.Business {
             // Steps follow the dictionary's enumeration order; nothing here sorts them.
             var strici = new List<SectGradeInfo>(dict.Values);
             for (int i = 0; i < strici.Count; i++) {
-                // Strict < means exp equal to a step's cost does not pay that step. For example,
-                // costs 10/20 with exp 30 give grade 1 with left 20.
-                if (strici[i].cost_sect_exp < exp) {
+                // Each step is paid while exp covers it (<=), as for equipment. For example, costs
+                // 10/20 with exp 30 give grade 2 with left 0.
+                if (strici[i].cost_sect_exp <= exp) {
                     exp -= strici[i].cost_sect_exp;
                 }
                 else {
