@@ -6,8 +6,7 @@ namespace Game
 {
     /// <summary>
     /// Events by name: screens listen with AddListener, others raise them with Execute, and remove
-    /// theirs at destroy with RemoveListeners; a listener whose screen was destroyed is also dropped
-    /// when next raised.
+    /// theirs at destroy with RemoveListeners.
     /// </summary>
     public class EventSystemManager
     {
@@ -40,16 +39,8 @@ namespace Game
         public void Execute(string evt, Dbase args = null)
         {
             Action<Dbase> cbs;
-            if (!listeners.TryGetValue(evt, out cbs) || cbs == null)
-                return;
-            foreach (Action<Dbase> cb in cbs.GetInvocationList())
-            {
-                UnityEngine.Object owner = cb.Target as UnityEngine.Object;
-                if (owner is UnityEngine.Object && owner == null)
-                    listeners[evt] -= cb;
-                else
-                    cb(args);
-            }
+            if (listeners.TryGetValue(evt, out cbs) && cbs != null)
+                cbs(args);
         }
     }
 }
