@@ -9,7 +9,7 @@ using DraroTia.Business;
 using Xunit;
 
 /// <summary>
-/// Start, login and the main screen (jobs 1, 2, 4), through StartUp, DlgLogin, DlgMgr and the
+/// Start, login and the main screen, through StartUp, DlgLogin, DlgMgr and the
 /// data the server stand-in pushes.
 /// </summary>
 public class ClientTests

@@ -9,7 +9,7 @@ using DraroTia.Business;
 using Xunit;
 
 /// <summary>
-/// Issue 4: ConfigHelper lookups and the bnCommonHelper formulas on the shipped config rows.
+/// ConfigHelper lookups and the bnCommonHelper formulas on the shipped config rows.
 /// </summary>
 public class ConfigRulesTests
 {

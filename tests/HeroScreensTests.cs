@@ -7,7 +7,7 @@ using DraroTia;
 using Xunit;
 
 /// <summary>
-/// Hero screens (jobs 10-15) against the server stand-in; numbers from the config tables.
+/// Hero screens against the server stand-in; numbers from the config tables.
 /// </summary>
 public class HeroScreensTests
 {

@@ -10,7 +10,7 @@ using DraroTia;
 using Xunit;
 
 /// <summary>
-/// The main screen's dialogs (jobs 5-9, 18, 21): code, sign-in, tasks, bag, rules, idle rewards and
+/// The main screen's dialogs: code, sign-in, tasks, bag, rules, idle rewards and
 /// chat, driven by taps on the screens and checked on what they show and on the player's data.
 /// </summary>
 public class MainDialogsTests

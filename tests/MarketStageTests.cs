@@ -12,7 +12,8 @@ using DraroTia.Business;
 using Xunit;
 
 /// <summary>
-/// Issue 10 (jobs 3, 16, 17, 19, 20) against the server stand-in; numbers from the config and save.
+/// The test battle, market, lottery, main and tower stages and trials against the server stand-in;
+/// numbers from the config and save.
 /// </summary>
 public class MarketStageTests
 {

@@ -8,7 +8,7 @@ using DraroTia.Battle;
 using Xunit;
 
 /// <summary>
-/// Issue 5: currency and cost rules, hero slots, and the battle rules through Battle.RunBattle.
+/// Currency and cost rules, hero slots, and the battle rules through Battle.RunBattle.
 /// </summary>
 public class ModelRulesTests : IDisposable
 {

@@ -1,4 +1,4 @@
-// Request ids, code values and states shared by client and server stand-in (DESIGN.md).
+// Request ids, code values and states shared by the client and the server stand-in.
 
 /// <summary>Named request ids.</summary>
 public enum RpcCmd
