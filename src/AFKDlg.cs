@@ -154,7 +154,7 @@ public class AFKDlg : MonoBehaviour {
             {
                 if (!RpcResponseUtil.IsSuccessAll (res))
                 {
-                    SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+                    MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                     return;
                 }
                 List<Swift.Lib.Dbase> dbase_list = res.QueryList<Swift.Lib.Dbase> ("bonusLst");

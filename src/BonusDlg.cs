@@ -45,7 +45,7 @@ public class BonusDlg : MonoBehaviour
     {
         if (!RpcResponseUtil.IsSuccessAll(res))
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+            MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
             return false;
         }
         List<Dbase> list = res.QueryList<Dbase>("bonusLst");

@@ -199,12 +199,12 @@ public class DlgHeroInfo_Equip : MonoBehaviour
 
     private void OnE5Click()
     {
-        SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("功能暂未开启");
+        MsgBoxMgr.Instance.ShowTipMessage("功能暂未开启");
     }
 
     private void OnE6Click()
     {
-        SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("功能暂未开启");
+        MsgBoxMgr.Instance.ShowTipMessage("功能暂未开启");
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ public class DlgHeroInfo_Equip : MonoBehaviour
         else
         {
             // On failure the server's description is shown and the slot display is left unchanged.
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(args));
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(args));
         }
     }
 
@@ -281,7 +281,7 @@ public class DlgHeroInfo_Equip : MonoBehaviour
         // Indices above 4 are refused here before any request is sent.
         if (index > 4)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, "装备栏未解锁！");
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, "装备栏未解锁！");
             return;
         }	
         Dbase db = new Dbase();
@@ -303,7 +303,7 @@ public class DlgHeroInfo_Equip : MonoBehaviour
         }
         else
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(args));
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(args));
         }
     }
 

@@ -267,7 +267,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         // server.
         if (index == 1)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, "自带技能无法卸下！");
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, "自带技能无法卸下！");
             return;
         }
         Dbase db = new Dbase();
@@ -286,7 +286,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         }
         else
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
         }
     }
 
@@ -308,7 +308,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
     {
         if (index == 1)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, "自带技能无法替换！");
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, "自带技能无法替换！");
             return;
         }
         Dbase db = new Dbase();
@@ -326,7 +326,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         }
         else
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
         }
     }
 
@@ -349,7 +349,7 @@ public class DlgHeroInfo_Skill : MonoBehaviour
         }
         else
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
+            MsgBoxMgr.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(db));
         }
     }
 

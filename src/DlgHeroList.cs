@@ -158,12 +158,12 @@ public class DlgHeroList : MonoBehaviour
 
     private void OnBtnBookClick()
     {
-        SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("功能暂未开放");
+        MsgBoxMgr.Instance.ShowTipMessage("功能暂未开放");
     }
 
     private void OnBtnPlusClick()
     {
-        SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("功能暂未开放");
+        MsgBoxMgr.Instance.ShowTipMessage("功能暂未开放");
     }
 
     private void OnItemClick(string token, int id)

@@ -31,7 +31,7 @@ public class DlgJianghu : MonoBehaviour
         StageInfo info = ConfigMgr.Instance.GetStageInfo(stage);
         if (info == null)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("已通关全部塔层");
+            MsgBoxMgr.Instance.ShowTipMessage("已通关全部塔层");
             return;
         }
         DlgMgr.Instance.ShowDlg("TeamDlg", DlgGroup.Middle).GetComponent<TeamDlg>().SetData(info);

@@ -51,7 +51,7 @@ public class DlgLogin : MonoBehaviour
         if (result == 2)
         {            
             this.loginReq = null;
-            Swift.SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(req.CurErrDesc);
+            MsgBoxMgr.Instance.ShowTipMessage(req.CurErrDesc);
         }
         else 
         {
@@ -69,7 +69,7 @@ public class DlgLogin : MonoBehaviour
             GameSession session = new GameSession(req.CurClient);
 
             base.gameObject.SetActive(false);
-            Swift.SingleInstance<Game.Statistics.TalkingDataHelper>.Instance.UserLogin(ProjectS.Game.Player.Instance.PlayerID, PlayerMgr.Instance.Player.Profile.NickName, 0);
+            Game.Statistics.TalkingDataHelper.Instance.UserLogin(ProjectS.Game.Player.Instance.PlayerID, PlayerMgr.Instance.Player.Profile.NickName, 0);
             DlgMgr.Instance.ShowDlg("MainDlg");
             ChatMgr.Instance.Init();
         }

@@ -65,7 +65,7 @@ public class DlgMenpai : MonoBehaviour
         {
             if (PlayerMgr.Instance.Player.Profile.MainStage < unlock)
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(string.Format("完成{0}可解锁【{1}】", ConfigHelper.GetLevelName(unlock), name));
+                MsgBoxMgr.Instance.ShowTipMessage(string.Format("完成{0}可解锁【{1}】", ConfigHelper.GetLevelName(unlock), name));
                 return;
             }
             RedPointMgr.Instance.SetKnown(key);

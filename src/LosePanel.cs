@@ -33,7 +33,7 @@ public class LosePanel : MonoBehaviour
             // GlobalConst.UpgradeUnlock.
             if (PlayerMgr.Instance.Player.Profile.MainStage < GlobalConst.UpgradeUnlock)
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(string.Format("完成{0}可解锁【进阶】", ConfigHelper.GetLevelName(GlobalConst.UpgradeUnlock)));
+                MsgBoxMgr.Instance.ShowTipMessage(string.Format("完成{0}可解锁【进阶】", ConfigHelper.GetLevelName(GlobalConst.UpgradeUnlock)));
                 return;
             }
             DlgMgr.Instance.HideDlg("SummaryDlg");

@@ -50,7 +50,7 @@ public class LotteryDlg : MonoBehaviour
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+                MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                 return;
             }
             List<Dbase> bonusLst = res.QueryDbaseList("bonusLst");

@@ -100,7 +100,7 @@ public class LotteryTenPanel : MonoBehaviour
             {
                 if (RpcResponseUtil.IsSuccessAll(res) == false)
                 {
-                    SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+                    MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                     return;
                 }
 

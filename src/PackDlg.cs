@@ -180,7 +180,7 @@ public class PackDlg : MonoBehaviour
         if (st == null) return;
         if (st.CanUse() == false)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("数量不足");
+            MsgBoxMgr.Instance.ShowTipMessage("数量不足");
             return;
         }
 
@@ -201,7 +201,7 @@ public class PackDlg : MonoBehaviour
         if (st == null) return;
         if (st.CanUse() == false)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("数量不足");
+            MsgBoxMgr.Instance.ShowTipMessage("数量不足");
             return;
         }
 
@@ -274,7 +274,7 @@ public class PackDlg : MonoBehaviour
         }
         else
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage("", RpcResponseUtil.Desc(args));
+            MsgBoxMgr.Instance.ShowOKMessage("", RpcResponseUtil.Desc(args));
         }
     }
 

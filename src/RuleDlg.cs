@@ -71,7 +71,7 @@ public class RuleDlg : MonoBehaviour {
     {
         // The reset is sent only after the player confirms the warning that all progress will be
         // wiped.
-        SingleInstance<MsgBoxMgr>.Instance.ShowOKCancelMessage("游戏重开", "确定关闭并开始新的游戏吗？\n<color=red>游戏进度、获得的英雄、装备和资源将会清空！</color>", delegate ()
+        MsgBoxMgr.Instance.ShowOKCancelMessage("游戏重开", "确定关闭并开始新的游戏吗？\n<color=red>游戏进度、获得的英雄、装备和资源将会清空！</color>", delegate ()
         {
             AccountReset();
         });
@@ -95,7 +95,7 @@ public class RuleDlg : MonoBehaviour {
         else
         {
             // On failure nothing local is touched and the player keeps the current account.
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("重置失败！");
+            MsgBoxMgr.Instance.ShowTipMessage("重置失败！");
         }
     }
 }

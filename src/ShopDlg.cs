@@ -112,7 +112,7 @@ public class ShopDlg : MonoBehaviour
             // Any tab other than Normal is priced as the Disband refresh; the button is hidden on
             // Basic, so only Normal and Disband reach here.
             int gem = type == (int)ShopType.Normal ? GlobalConst.NormalShopRefresh : GlobalConst.DisbandShopRefresh;
-            SingleInstance<MsgBoxMgr>.Instance.ShowOKCancelMessage("提示", string.Format("是否花费{0}元宝刷新集市", gem), delegate()
+            MsgBoxMgr.Instance.ShowOKCancelMessage("提示", string.Format("是否花费{0}元宝刷新集市", gem), delegate()
             {
                 Dbase data = new Dbase();
                 data.Add("type", type);
@@ -122,7 +122,7 @@ public class ShopDlg : MonoBehaviour
                 {
                     if(!RpcResponseUtil.IsSuccessAll(res))
                     {
-                        SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+                        MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                         return;
                     }
 

@@ -75,7 +75,7 @@ public class ShopItemCtrl : MonoBehaviour
     {
         if (data.SellOut)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("该商品已售罄");
+            MsgBoxMgr.Instance.ShowTipMessage("该商品已售罄");
             return;
         }
         ShopInfo info = data.Info;
@@ -105,7 +105,7 @@ public class ShopItemCtrl : MonoBehaviour
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+                MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                 return;
             }
             DlgMgr.Instance.HideDlg("CommonInfo/DlgEquipInfo");

@@ -53,7 +53,7 @@ using ProjectS;
 
         LogHelper.Log("0");
 		// Analytics start before the managers so the launch is still recorded if init throws.
-		Swift.SingleInstance<Game.Statistics.TalkingDataHelper>.Instance.StartGame();
+		Game.Statistics.TalkingDataHelper.Instance.StartGame();
 		InitMngrs();
 	}
 
@@ -76,6 +76,6 @@ using ProjectS;
 
 	private void OnApplicationQuit()
 	{
-		Swift.SingleInstance<Game.Statistics.TalkingDataHelper>.Instance.EndGame();
+		Game.Statistics.TalkingDataHelper.Instance.EndGame();
 	}
 };

@@ -71,7 +71,7 @@ public class TeamDlg : MonoBehaviour
         {
             if (team.Count >= MaxTeam)
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(string.Format("最多上阵{0}名英雄", MaxTeam));
+                MsgBoxMgr.Instance.ShowTipMessage(string.Format("最多上阵{0}名英雄", MaxTeam));
                 return;
             }
             team.Add(token);
@@ -92,7 +92,7 @@ public class TeamDlg : MonoBehaviour
     {
         if (team.Count == 0)
         {
-            SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("请选择上阵英雄");
+            MsgBoxMgr.Instance.ShowTipMessage("请选择上阵英雄");
             return;
         }
         StageInfo info = stageInfo;
@@ -116,7 +116,7 @@ public class TeamDlg : MonoBehaviour
         {
             if (!RpcResponseUtil.IsSuccessAll(res))
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
+                MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                 return;
             }
             GameObject go = DlgMgr.Instance.ShowDlg("SummaryDlg", DlgGroup.Middle);
