@@ -57,7 +57,7 @@ public class CountDownCtrl : MonoBehaviour
 
     public void Update()
     {
-        if(this.isInTimer == false)
+        if(!this.isInTimer)
         {
             return;
         }

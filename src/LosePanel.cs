@@ -51,11 +51,11 @@ public class LosePanel : MonoBehaviour
 
             // The "LoseBat" red point is cleared only the first time training is opened, then the
             // dot is re-read from the stored flag.
-            if (RedPointMgr.Instance.CheckKnown("LoseBat") == false)
+            if (!RedPointMgr.Instance.CheckKnown("LoseBat"))
             {
                 RedPointMgr.Instance.SetKnown("LoseBat");
 
-                redP.SetActive(RedPointMgr.Instance.CheckKnown("LoseBat") == false);
+                redP.SetActive(!RedPointMgr.Instance.CheckKnown("LoseBat"));
             }
         });
 
@@ -104,6 +104,6 @@ public class LosePanel : MonoBehaviour
     {
         this.stageType = stageType;
 
-        redP.SetActive(RedPointMgr.Instance.CheckKnown("LoseBat") == false);
+        redP.SetActive(!RedPointMgr.Instance.CheckKnown("LoseBat"));
     }
 }

@@ -98,7 +98,7 @@ public class LotteryTenPanel : MonoBehaviour
             , args
             , delegate (Dbase res)
             {
-                if (RpcResponseUtil.IsSuccessAll(res) == false)
+                if (!RpcResponseUtil.IsSuccessAll(res))
                 {
                     MsgBoxMgr.Instance.ShowTipMessage(RpcResponseUtil.Desc(res));
                     return;

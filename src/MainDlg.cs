@@ -503,7 +503,7 @@ public class MainDlg : MonoBehaviour
     /// </summary>
     void OnSyncPlayerData(IDirtyObject d, Dbase props, Dbase dirtyFields)
     {
-        if (gameObject.activeSelf == false) return;
+        if (!gameObject.activeSelf) return;
         if (d != null)
         {
             try

@@ -85,7 +85,7 @@ public class PackDlg : MonoBehaviour
         List<Stuff> stuffList = new List<Stuff>();
         foreach (DraroTia.Stuff st in PlayerMgr.Instance.Player.StuffMgr.Values)
         {
-            if (st.Used == true) continue;
+            if (st.Used) continue;
             if (st.Count == 0) continue;
 
             stuffList.Add(st);
@@ -178,7 +178,7 @@ public class PackDlg : MonoBehaviour
     {
         Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         if (st == null) return;
-        if (st.CanUse() == false)
+        if (!st.CanUse())
         {
             MsgBoxMgr.Instance.ShowTipMessage("数量不足");
             return;
@@ -199,7 +199,7 @@ public class PackDlg : MonoBehaviour
     {
         Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         if (st == null) return;
-        if (st.CanUse() == false)
+        if (!st.CanUse())
         {
             MsgBoxMgr.Instance.ShowTipMessage("数量不足");
             return;
@@ -249,7 +249,7 @@ public class PackDlg : MonoBehaviour
             {  //消失了
                 dlgInfoGo.SetActive(false);
 
-                if (reload == true)
+                if (reload)
                 {
                     this.ShowItemList(CurFilter, true);
                 }
@@ -262,7 +262,7 @@ public class PackDlg : MonoBehaviour
             {  //刷新一下窗口, 还存在
                 dlgInfoGo.GetComponent<DlgItemInfo>().RefreshData_Ins(stuffToken);
 
-                if (reload == true)
+                if (reload)
                 {
                     this.ShowItemList(CurFilter, true);
                 }

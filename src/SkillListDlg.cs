@@ -68,7 +68,7 @@ public class SkillListDlg : MonoBehaviour
         foreach (Skill skill in PlayerMgr.Instance.Player.SkillMgr.Values)
         {
             // Skills with priv set are never listed.
-            if (skill.priv == true)
+            if (skill.priv)
             {
                 continue;
             }
@@ -108,7 +108,7 @@ public class SkillListDlg : MonoBehaviour
             lstItems.Add(skillItemCtrl);
 
             // The red point marks a skill the player has not opened yet.
-            if (st.IsCheck == false)
+            if (!st.IsCheck)
             {
                 skillItemCtrl.SetRedPoint(true);
             }
@@ -129,7 +129,7 @@ public class SkillListDlg : MonoBehaviour
 
             // The skill is marked as seen locally on first open and its red point is cleared
             // before the info dialog is filled.
-            if (st.IsCheck == false)
+            if (!st.IsCheck)
             {
                 st.IsCheck = true;
 
