@@ -68,7 +68,7 @@ public class DlgLogin : MonoBehaviour
 
             GameSession session = new GameSession(req.CurClient);
 
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
             Game.Statistics.TalkingDataHelper.Instance.UserLogin(ProjectS.Game.Player.Instance.PlayerID, PlayerMgr.Instance.Player.Profile.NickName, 0);
             DlgMgr.Instance.ShowDlg("MainDlg");
             ChatMgr.Instance.Init();

@@ -23,7 +23,7 @@ public class RuleDlg : MonoBehaviour {
 
     private void Awake()
     {
-        UICtrlPair cp = base.GetComponent<UICtrlPair>();
+        UICtrlPair cp = GetComponent<UICtrlPair>();
         towerOb = cp.GetCtrl("Tower");
         bonusOb = cp.GetCtrl("Bonus");
         arenaOb = cp.GetCtrl("Arena");
@@ -39,13 +39,13 @@ public class RuleDlg : MonoBehaviour {
         Button closeBtn = cp.GetCtrlComponent<Button>("CloseBtn");
         closeBtn.onClick.AddListener(delegate ()
         {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         });
 
         //背景按钮
         EventTriggerListener.Get(cp.GetCtrl("BG")).onPointerClick.AddListener(delegate (UnityEngine.EventSystems.PointerEventData d)
         {
-            base.gameObject.SetActive(false);  //点空白区域关闭
+            gameObject.SetActive(false);  //点空白区域关闭
         });
 
     }

@@ -36,7 +36,7 @@ public class ShopDlg : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        UICtrlPair cp = base.GetComponent<UICtrlPair>();
+        UICtrlPair cp = GetComponent<UICtrlPair>();
         gemTxt = cp.GetCtrlComponent<Text>("Gem"); //元宝
         moneyTxt = cp.GetCtrlComponent<Text>("Money"); //银两
         disbandTxt = cp.GetCtrlComponent<Text>("Disband");
@@ -132,11 +132,11 @@ public class ShopDlg : MonoBehaviour
         });
         cp.GetCtrlComponent<Button>("BackBtn").onClick.AddListener(delegate ()
         {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         });
 
         // The countdown component is added at runtime, so there is one per dialog instance.
-        cdCtrl = base.gameObject.AddComponent<CountDownCtrl>();
+        cdCtrl = gameObject.AddComponent<CountDownCtrl>();
     }
 
     private void OnEnable()

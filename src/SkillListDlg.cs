@@ -24,7 +24,7 @@ public class SkillListDlg : MonoBehaviour
     //初始化
     private void Awake()
     {
-        UICtrlPair cp = base.GetComponent<UICtrlPair>();
+        UICtrlPair cp = GetComponent<UICtrlPair>();
 
         tfContainer = cp.GetCtrlComponent<Transform>("tfContainer");
 

@@ -28,7 +28,7 @@ public class StageViewDlg : MonoBehaviour
 
     private void Awake()
     {
-        UICtrlPair cp = base.GetComponent<UICtrlPair>();
+        UICtrlPair cp = GetComponent<UICtrlPair>();
         stageTxt = cp.GetCtrlComponent<Text>("StageTxt");
         nameTxt = cp.GetCtrlComponent<Text>("NameTxt");
         descTxt = cp.GetCtrlComponent<Text>("DescTxt");
@@ -37,7 +37,7 @@ public class StageViewDlg : MonoBehaviour
         //挑战按钮
         cp.GetCtrlComponent<Button>("BattleBtn").onClick.AddListener(delegate ()
         {
-            base.gameObject.SetActive(false); //关闭当前界面
+            gameObject.SetActive(false); //关闭当前界面
             if(stageInfo != null)
             {                
                 GameObject go = DlgMgr.Instance.ShowDlg("TeamDlg", DlgGroup.Middle); //打开队伍界面
@@ -49,7 +49,7 @@ public class StageViewDlg : MonoBehaviour
 
         cp.GetCtrlComponent<Button>("CloseBtn").onClick.AddListener(delegate ()
         {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         });
 
         heroPrefab = ABResMgr.LoadMainAsset<GameObject>("HeroItem");

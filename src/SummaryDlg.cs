@@ -19,7 +19,7 @@ public class SummaryDlg : MonoBehaviour
 
     private void Awake()
     {
-        UICtrlPair cp = base.GetComponent<UICtrlPair>();
+        UICtrlPair cp = GetComponent<UICtrlPair>();
         winPanel = cp.GetCtrlComponent<WinPanel>("Win");
         losePanel = cp.GetCtrlComponent<LosePanel>("Lose");
     }

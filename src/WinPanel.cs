@@ -21,7 +21,7 @@ public class WinPanel : MonoBehaviour
     private int stageType; //当前关卡类型        
     private void Awake()
     {
-        UICtrlPair cp = base.GetComponent<UICtrlPair>();
+        UICtrlPair cp = GetComponent<UICtrlPair>();
         bonusContent = cp.GetCtrlComponent<Transform>("BonusLst");
         nextBtn = cp.GetCtrlComponent<Button>("NextBtn");
 
