@@ -455,14 +455,12 @@ public class DlgHeroInfo : MonoBehaviour
 	{
 		Dbase dbReq = new Dbase();
 		dbReq.Add("token", token);
-		GameSession.Instance.SendAsyn(3100, dbReq,
-			new RpcRequestCallback(UpLevel_Callback));
+		GameSession.Instance.SendAsyn(3100, dbReq, UpLevel_Callback);
 	}
 
 	void UpLevel_Callback(Dbase db)
 	{
-		var result = RpcResponseUtil.IsSuccessAll(db);
-		if (result)
+		if (RpcResponseUtil.IsSuccessAll(db))
 		{
 			// The dust row still reflects the pre-level state here, since ShowInfo runs after this
 			// check.
@@ -510,14 +508,12 @@ public class DlgHeroInfo : MonoBehaviour
 	{
 		Dbase dbReq = new Dbase();
 		dbReq.Add("token", token);
-		GameSession.Instance.SendAsyn(3106, dbReq,
-			new RpcRequestCallback(TakeOffAllEquip_Callback));
+		GameSession.Instance.SendAsyn(3106, dbReq, TakeOffAllEquip_Callback);
 	}
 
 	void TakeOffAllEquip_Callback(Dbase db)
 	{
-		var result = RpcResponseUtil.IsSuccessAll(db);
-		if (result)
+		if (RpcResponseUtil.IsSuccessAll(db))
 		{
 			ShowInfo(true);
 		}
@@ -547,14 +543,12 @@ public class DlgHeroInfo : MonoBehaviour
 	{
 		Dbase dbReq = new Dbase();
 		dbReq.Add("token", token);
-		GameSession.Instance.SendAsyn(3107, dbReq,
-			new RpcRequestCallback(ResetHero_Callback));
+		GameSession.Instance.SendAsyn(3107, dbReq, ResetHero_Callback);
 	}
 
 	void ResetHero_Callback(Dbase db)
 	{
-		var result = RpcResponseUtil.IsSuccessAll(db);
-		if (result)
+		if (RpcResponseUtil.IsSuccessAll(db))
 		{
 			ShowInfo(true);
 		}
@@ -652,14 +646,12 @@ public class DlgHeroInfo : MonoBehaviour
 	{
 		Dbase dbReq = new Dbase();
 		dbReq.Add("token", token);
-		GameSession.Instance.SendAsyn(3109, dbReq,
-			new RpcRequestCallback(ShareSlogan_Callback));
+		GameSession.Instance.SendAsyn(3109, dbReq, ShareSlogan_Callback);
 	}
 
 	void ShareSlogan_Callback(Dbase db)
 	{
-		var result = RpcResponseUtil.IsSuccessAll(db);
-		if (result)
+		if (RpcResponseUtil.IsSuccessAll(db))
 		{
 			MsgBoxMgr.Instance.ShowTipMessage("分享成功！可在聊天中查看~");
 		}

@@ -73,7 +73,7 @@ public class LosePanel : MonoBehaviour
 
             PlayerData player = PlayerMgr.Instance.Player;
 
-            if (player is PlayerData)
+            if (player != null)
             {
                 int stage = 0;
                 // stageType 1 retries the main line and 2 the tower; any other value leaves stage

@@ -330,7 +330,7 @@ public class MainDlg : MonoBehaviour
     {
         UpdateState(btnFight);
 
-        GameObject dlg = DlgMgr.Instance.ShowDlg("ChallengeDlg", DlgGroup.Bottom);
+        DlgMgr.Instance.ShowDlg("ChallengeDlg", DlgGroup.Bottom);
     }
 
     /// <summary>

@@ -92,10 +92,9 @@ public class NetworkBehaviour : UnityEngine.MonoBehaviour
     //连接结果的回调
     void _OnClientConnected(bool succ, RpcConnection conn, string errCode, object state)
     {
-        MainLooper mainLooper = MainLooper.Instance;
         // The connect result may arrive off the main thread; MainLooper defers the callback so it
         // runs on the main loop, where Unity objects can be touched.
-        mainLooper.Execute(
+        MainLooper.Instance.Execute(
             () => {
                 // The user callback travels through ConnectAsyn as the state object and is cast
                 // back here.
@@ -114,9 +113,8 @@ public class NetworkBehaviour : UnityEngine.MonoBehaviour
     //连接异常
     void _OnConnectionLost(RpcConnection conn, bool passive, object desc)
     {
-        MainLooper mainLooper = MainLooper.Instance;
         // Posted to the main loop for the same threading reason as the connect result.
-        mainLooper.Execute(
+        MainLooper.Instance.Execute(
             () => {
                 if (this.OnConnectionLost != null)
                     this.OnConnectionLost(conn, passive, desc);
@@ -126,9 +124,8 @@ public class NetworkBehaviour : UnityEngine.MonoBehaviour
 
     void _OnRpcRequest(RpcConnection conn, int cookie, ushort msgID, Dbase args)
     {
-        MainLooper mainLooper = MainLooper.Instance;
         // Incoming messages are marshalled to the main loop before dispatch.
-        mainLooper.Execute(
+        MainLooper.Instance.Execute(
             () =>
             {
                 OnRpcRequest(conn, cookie, msgID, args);
@@ -137,8 +134,7 @@ public class NetworkBehaviour : UnityEngine.MonoBehaviour
     }
     void _OnRpcResponse(RpcConnection conn, int cookie, Dbase response)
     {
-        MainLooper mainLooper = MainLooper.Instance;
-        mainLooper.Execute(
+        MainLooper.Instance.Execute(
             () =>
             {
                 OnRpcReply(conn, cookie, response);

@@ -104,7 +104,6 @@ public class RankUpFastItem : MonoBehaviour
             }
         }
         Hero hero = heroLst[0];
-        HeroInfo hinfo = hero.hInfo;
         return new Dbase
         {
             {"token", hero.Token },

@@ -225,8 +225,7 @@ public class ShopDlg : MonoBehaviour
         List<ShopData> lst = new List<ShopData>();
         foreach(Entity en in shop.Values)
         {
-            ShopData db = (ShopData)en;
-            lst.Add(db);
+            lst.Add((ShopData)en);
         }
         // Sorts by goods id ascending so the order stays fixed across redraws; the subtraction
         // assumes ids small enough not to overflow.

@@ -69,8 +69,7 @@ public class StageViewDlg : MonoBehaviour
         stageTxt.text = stageInfo.process_desc;
         nameTxt.text = stageInfo.name;
         //描述
-        string desc = stageInfo.desc.Replace("\\n", "\n");
-        descTxt.text = desc;
+        descTxt.text = stageInfo.desc.Replace("\\n", "\n");
         //队伍信息
         GameObjectUtil.ClearChildren(heroContent);
         for(int i = 0; i < stageInfo.Npcs.Count; ++i)

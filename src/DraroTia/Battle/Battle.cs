@@ -203,7 +203,7 @@ namespace DraroTia.Battle
             List<Buff> lst = buffmgr.UpdataAllBuff(1);
             for (int i = 0; i < lst.Count; i++)
             {
-                RemoveBuff((BattleHeroData)lst[i].owner, lst[i].info.id);
+                RemoveBuff(lst[i].owner, lst[i].info.id);
             }
         }
 
@@ -346,8 +346,6 @@ namespace DraroTia.Battle
             {
                 Hurt(hero, 2, dmgtype, dmg);
             }
-
-            return;
         }
 
         public void Hurt(BattleHeroData hero, int src, int dmgtype, int dmg)

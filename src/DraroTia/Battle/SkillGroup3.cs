@@ -91,7 +91,7 @@ namespace DraroTia.Battle
             }
             else
             {
-                damage = damage = DamageCalc(me, enemy, -1, 100, -1);
+                damage = DamageCalc(me, enemy, -1, 100, -1);
             }
             Ibat.SkillDamage(enemy, info.damage_type, damage, info.ignore_dodge == 0);            
         }

@@ -172,8 +172,7 @@ namespace DraroTia.Business {
 
         public static int HeroRankDeltaPropCalc(int gid, int rank1, int rank2, string prop, int level) {
             // The absolute value makes the order of rank1 and rank2 irrelevant.
-            int i = GetHeroPropValue(gid, rank1, prop, level) - GetHeroPropValue(gid, rank2, prop, level);
-            return System.Math.Abs(i);
+            return System.Math.Abs(GetHeroPropValue(gid, rank1, prop, level) - GetHeroPropValue(gid, rank2, prop, level));
         }
 
         public static int GetHeroPropValue(int gid, int rank, string prop, int level) {
