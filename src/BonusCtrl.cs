@@ -94,8 +94,8 @@ public class BonusCtrl : MonoBehaviour
                 ItemInfo info = ConfigMgr.Instance.GetItemInfo(itemId);
                 if (info != null)
                 {
-                    // Item type 100 opens the equipment dialog instead of the generic item tips.
-                    if (info.type == 100)//装备
+                    // Equipment opens the equipment dialog instead of the generic item tips.
+                    if (info.type == ItemTypeDefine.Equip)//装备
                     {
                         GameObject obj = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle);
                         DlgEquipInfo dlg = obj.GetComponent<DlgEquipInfo>();

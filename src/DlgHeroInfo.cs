@@ -112,19 +112,19 @@ public class DlgHeroInfo : MonoBehaviour
 
 			GameObject go = DlgMgr.Instance.ShowDlg("RuleDlg", DlgGroup.Middle);
 			RuleDlg dlg = go.GetComponent<RuleDlg>();
-			dlg.SetData(7); //英雄气海
+			dlg.SetData((int)RuleType.Skill); //英雄气海
 		});
 
 		// Key 0 with this instance id; OnDestroy must unregister with the same pair or the
 		// callback outlives the object.
-		IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+		IDirtyObject.RegisterSyncRoutine(IDirtyObject.DirtyType.Player, GetInstanceID().ToString(), OnSyncPlayerData);
 
 		sbPropChange = new StringBuilder();
 	}
 
 	void OnDestroy()
 	{
-		IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+		IDirtyObject.UnregisterSyncRoutine(IDirtyObject.DirtyType.Player, GetInstanceID().ToString());
 	}
 
 	// Use this for initialization

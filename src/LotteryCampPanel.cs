@@ -40,13 +40,13 @@ public class LotteryCampPanel : MonoBehaviour
     {
         // The sync routine is keyed by instance id so several panels can register and remove their
         // own entries.
-        IDirtyObject.RegisterSyncRoutine(0, this.GetInstanceID().ToString(), this.OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine(IDirtyObject.DirtyType.Player, this.GetInstanceID().ToString(), this.OnSyncPlayerData);
         this.ShowInfo();
     }
 
     void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, this.GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine(IDirtyObject.DirtyType.Player, this.GetInstanceID().ToString());
     }
 
     void OnSyncPlayerData(IDirtyObject d, Dbase db, Dbase dirtyFields)

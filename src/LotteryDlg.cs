@@ -45,7 +45,7 @@ public class LotteryDlg : MonoBehaviour
         Dbase args = new Dbase();
         args.Add("type", type);
         args.Add("times", times);
-        args.Add("costType", 1);
+        args.Add("costType", (int)Pb.ELootDef.ELTD_GEM);
         GameSession.Instance.SendAsyn(3001, args, delegate (Dbase res)
         {
             if (!RpcResponseUtil.IsSuccessAll(res))

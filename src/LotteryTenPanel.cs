@@ -91,8 +91,8 @@ public class LotteryTenPanel : MonoBehaviour
         Dbase args = new Dbase();
         args.Add("type", type);
         args.Add("times", 10);
-        // costType 1 is sent unchanged whatever the pool type.
-        args.Add("costType", 1);
+        // The cost type is gems whatever the pool type.
+        args.Add("costType", (int)Pb.ELootDef.ELTD_GEM);
 
         GameSession.Instance.SendAsyn(3001
             , args

@@ -161,7 +161,7 @@ public class MainDlg : MonoBehaviour
 
         // Registered under this instance's id so OnDestroy can unregister exactly this screen's
         // routine.
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine(IDirtyObject.DirtyType.Player, GetInstanceID().ToString(), OnSyncPlayerData);
 
         // Raised when sign-in state changes, so the sign dot can be recomputed without redoing the
         // tab dots.
@@ -183,7 +183,7 @@ public class MainDlg : MonoBehaviour
         PlayerMgr.Instance.Player.Profile.RemoveListener("task", OnTaskChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("mstage", OnMainStageChanged);
 
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine(IDirtyObject.DirtyType.Player, GetInstanceID().ToString());
         EventSystemManager.Instance.RemoveListeners(this);
     }
     // Start is called before the first frame update
@@ -488,7 +488,7 @@ public class MainDlg : MonoBehaviour
     {
         GameObject dlg = DlgMgr.Instance.ShowDlg("RuleDlg", DlgGroup.Middle);
         RuleDlg tip = dlg.GetComponent<RuleDlg>();
-        tip.SetData(9);
+        tip.SetData((int)RuleType.Test);
     }
     void OnSignBtn()
     {
@@ -523,7 +523,7 @@ public class MainDlg : MonoBehaviour
 
                     // Only items of this type and sub-type light the bag dot; any other stuff
                     // change leaves it as it is.
-                    if (stuff.stInfo.type == 2 && stuff.stInfo.sub_type == 2)
+                    if (stuff.stInfo.type == ItemTypeDefine.Consume && stuff.stInfo.sub_type == 2)
                     {
                         // 上古宝物
                         goBag_RedPoint.SetActive(true);

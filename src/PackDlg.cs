@@ -111,7 +111,7 @@ public class PackDlg : MonoBehaviour
         if (ret == 0)
         {
             //装备,需要按阶级和等级进行排序
-            if (a.stInfo.type == 100)
+            if (a.stInfo.type == ItemTypeDefine.Equip)
             {
                 ret = b.stInfo.rank.CompareTo(a.stInfo.rank);
                 if (ret == 0)
@@ -149,9 +149,9 @@ public class PackDlg : MonoBehaviour
     void OnItemClick(StuffItemCtrl ctrl)
     {
         ItemInfo itInfo = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
-        // Type 100 opens the equipment dialog with no use buttons; every other type gets the use
+        // Equipment opens the equipment dialog with no use buttons; every other type gets the use
         // and batch-use callbacks.
-        if (itInfo.type == 100)
+        if (itInfo.type == ItemTypeDefine.Equip)
         {
             GameObject dlg = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle);
             DlgEquipInfo dlgInfo = dlg.GetComponent<DlgEquipInfo>();
@@ -341,15 +341,15 @@ public class PackDlg : MonoBehaviour
     {
         if (isOn)
         {
-            // Tab filters: 1, 2 and 3 are item types, 100 is equipment, and 0 means all.
-            this.ShowItemList(new List<int>(new int[] { 1, 2, 3 }));
+            // Tab filters are item types, and 0 means all.
+            this.ShowItemList(new List<int>(new int[] { ItemTypeDefine.EXP, ItemTypeDefine.Consume, ItemTypeDefine.Spirit }));
         }
     }
     void OnTgEquipClick(bool isOn)
     {
         if (isOn)
         {
-            this.ShowItemList(new List<int>(new int[] { 100 }));
+            this.ShowItemList(new List<int>(new int[] { ItemTypeDefine.Equip }));
         }
     }
 

@@ -38,12 +38,12 @@ public class ShopItemCtrl : MonoBehaviour
 
     private void OnEnable()
     {
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine(IDirtyObject.DirtyType.Player, GetInstanceID().ToString(), OnSyncPlayerData);
     }
 
     private void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine(IDirtyObject.DirtyType.Player, GetInstanceID().ToString());
     }
 
     private void OnSyncPlayerData(IDirtyObject d, Dbase db, Dbase dirtyFields)

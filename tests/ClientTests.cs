@@ -93,7 +93,7 @@ public class ClientTests
             Assert.Equal("7", TestGame.Text("diamond"));
 
             Assert.True(Engine.Click("diamondbg"));
-            Assert.Contains(Game.Config.ConfigMgr.Instance.GetLootTypeInfo(1).name, Engine.Dump("TipDlg"));
+            Assert.Contains(Game.Config.ConfigMgr.Instance.GetLootTypeInfo((int)Pb.ELootDef.ELTD_GEM).name, Engine.Dump("TipDlg"));
 
             // Each tab shows its panel alone; chat hides the top bar, hero and chat the right bar.
             Assert.True(TestGame.Shown("ChallengeDlg"));

@@ -61,14 +61,14 @@ namespace DraroTia
                     Dbase changed = Profile.Refresh(info);
                     if (changed.Count > 0)
                     {
-                        syncs.Add(() => IDirtyObject.RaiseSync(0, Profile, Profile.GetDbase(), changed));
+                        syncs.Add(() => IDirtyObject.RaiseSync((int)IDirtyObject.DirtyType.Player, Profile, Profile.GetDbase(), changed));
                     }
                     continue;
                 }
                 Container c = parts.Find(x => x.RefreshKey == key);
                 if (c != null)
                 {
-                    c.Refresh(info, full, (d, props, changed) => syncs.Add(() => IDirtyObject.RaiseSync(0, d, props, changed)));
+                    c.Refresh(info, full, (d, props, changed) => syncs.Add(() => IDirtyObject.RaiseSync((int)IDirtyObject.DirtyType.Player, d, props, changed)));
                 }
             }
             syncs.ForEach(raise => raise());

@@ -85,7 +85,7 @@ namespace GameServer
             HeroGradeInfo next = ConfigMgr.Instance.GetHeroGradeInfo(h.Level + 1);
             Need(next != null && h.Level < ConfigHelper.GetHeroTotalMaxLevel(h.hInfo.group), "已达等级上限");
             Need(h.Level < ConfigMgr.Instance.GetRankInfo(h.Quality).grade_limit, "进阶英雄提升等级上限");
-            Pay(3, next.cost_money, 6, next.cost_hero_exp, 7, next.cost_dust);
+            Pay((int)Pb.ELootDef.ELTD_SILVER, next.cost_money, 6, next.cost_hero_exp, (int)Pb.ELootDef.ELTD_SOUL, next.cost_dust);
             h.UpLevel();
             if (next.cost_dust > 0 && ConfigHelper.GetNextHeroRank(h.hInfo.group, h.Quality) != 0)
             {
@@ -188,7 +188,7 @@ namespace GameServer
         {
             Hero h = GetHero(args.QueryString("token"));
             Need(h.Level > 1, "英雄已是初始等级");
-            Pay(1, ResetHeroGem);
+            Pay((int)Pb.ELootDef.ELTD_GEM, ResetHeroGem);
             for (int lv = 2; lv <= h.Level; lv++)
             {
                 HeroGradeInfo g = ConfigMgr.Instance.GetHeroGradeInfo(lv);
@@ -251,7 +251,7 @@ namespace GameServer
                 next = o.rank == st.stInfo.rank && o.grade == level + 1 ? o : next;
             }
             Need(next != null && level < ConfigMgr.Instance.GetRankInfo(st.stInfo.rank).enhance_limit, "已强化至最高等级");
-            Pay(3, next.required - left);
+            Pay((int)Pb.ELootDef.ELTD_SILVER, next.required - left);
             st.Exp += next.required - left;
             return null;
         }
@@ -331,8 +331,8 @@ namespace GameServer
         Dbase RefreshShop(RpcConnection conn, Dbase args)
         {
             int type = args.QueryInt("type");
-            Need(type == 1 || type == 2, "该集市无法刷新");
-            Pay((int)Pb.ELootDef.ELTD_GEM, type == 1 ? GlobalConst.NormalShopRefresh : GlobalConst.DisbandShopRefresh);
+            Need(type == (int)ShopType.Normal || type == (int)ShopType.Disband, "该集市无法刷新");
+            Pay((int)Pb.ELootDef.ELTD_GEM, type == (int)ShopType.Normal ? GlobalConst.NormalShopRefresh : GlobalConst.DisbandShopRefresh);
             FillShop(type);
             return null;
         }
@@ -341,7 +341,7 @@ namespace GameServer
         Dbase BuyShop(RpcConnection conn, Dbase args)
         {
             int type = args.QueryInt("type");
-            Need(type >= 0 && type <= 2, "集市不存在");
+            Need(type >= (int)ShopType.Basic && type <= (int)ShopType.Disband, "集市不存在");
             ShopData sd = player.GetShop(type).Query(args.QueryString("index")) as ShopData;
             Need(sd != null, "商品不存在");
             Need(!sd.SellOut, "该商品已售罄");

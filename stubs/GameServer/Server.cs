@@ -189,13 +189,13 @@ namespace GameServer
             long now = TimeUtil.GetTime();
             if (Due(p.LastMorningRefreshTime, GlobalConst.NormalShopTime))
             {
-                FillShop(0);
-                FillShop(1);
+                FillShop((int)ShopType.Basic);
+                FillShop((int)ShopType.Normal);
                 p.LastMorningRefreshTime = now;
             }
             if (Due(p.LastMonthRefreshTime, GlobalConst.DisbandShopTime))
             {
-                FillShop(2);
+                FillShop((int)ShopType.Disband);
                 p.LastMonthRefreshTime = now;
             }
             if (p.LotteryType < 1 || p.LotteryType > 4 || p.LotterySwitchTime == 0)

@@ -3,7 +3,7 @@ using Game.Config;
 namespace DraroTia.Battle
 {
     /// <summary>
-    /// This skill adds a grade bonus only when the enemy carries buff 21.
+    /// This skill adds a grade bonus only when the enemy is slowed.
     /// </summary>
     public class SkillGp36 : BattleSkill {
         private int ratio;
@@ -17,7 +17,7 @@ namespace DraroTia.Battle
             SetParams();
         
             int dmg = 0;
-            if (Ibat.HasBuff(enemy, 21)) {
+            if (Ibat.HasBuff(enemy, (int)BuffType.Slow)) {
                 // ratio is added on top of 100 here, not used alone. For example, grade 5 gives
                 // 100 + 130 = 230.
                 dmg = DamageCalc(me, enemy, -1, 100 + ratio, -1);

@@ -109,9 +109,9 @@ namespace DraroTia.Business {
         /// </summary>
         public static int ForceScoreCalc_Equip(int eid) {
             ItemInfo itemInfo = ConfigMgr.Instance.GetItemInfo(eid);
-            // Only items of type 100 count as equipment; any other item scores 0. Percent bonuses
+            // Only equipment counts; any other item scores 0. Percent bonuses
             // do not enter the score.
-            if (itemInfo.type != 100)
+            if (itemInfo.type != ItemTypeDefine.Equip)
                 return 0;
             EquipPropInfo info = ConfigMgr.Instance.GetEquipPropInfo(itemInfo.relation);
             return (int)System.Math.Round((info.add_attack * 3 + info.add_defend * 2 + info.add_hp * 0.25f + info.add_agi + info.add_str + info.add_mag));
@@ -373,8 +373,8 @@ namespace DraroTia.Business {
 
         public static bool HasFreeEquipForHero(PlayerData player, int subtype) {
             foreach (Stuff o in player.StuffMgr.Values) {
-                // Type 100 marks equipment; only unused pieces of the matching sub_type count.
-                if (!o.Used && o.stInfo.type == 100 && o.stInfo.sub_type == subtype)
+                // Only unused pieces of the matching sub_type count.
+                if (!o.Used && o.stInfo.type == ItemTypeDefine.Equip && o.stInfo.sub_type == subtype)
                     return true;
             }
             return false;
