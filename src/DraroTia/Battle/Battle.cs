@@ -269,32 +269,32 @@ namespace DraroTia.Battle
         /// </summary>
         private int CheckWinner(List<BattleHeroData> LstLeftHero, List<BattleHeroData> LstRightHero)
         {
-            bool hasAlive = true;
+            bool allDead = true;
             for (int i = 0; i < LstRightHero.Count; i++)
             {
                 if (LstRightHero[i].alive)
                 {
-                    hasAlive = false;
+                    allDead = false;
                     break;
                 }
             }
 
-            if (hasAlive)
+            if (allDead)
             {
                 return 1;
             }
 
-            hasAlive = true;
+            allDead = true;
             for (int i = 0; i < LstLeftHero.Count; i++)
             {
                 if (LstLeftHero[i].alive)
                 {
-                    hasAlive = false;
+                    allDead = false;
                     break;
                 }
             }
 
-            if (hasAlive)
+            if (allDead)
             {
                 return 2;
             }

@@ -36,9 +36,9 @@ namespace DraroTia.Battle
         /// <summary>
         /// A base of 0 or less is computed from the attacker: attack plus the skill's ratio columns
         /// (tenths of a percent) of attack, agi, str and mag. percent scales the base (100 = as is);
-        /// a flag above 0 ignores the defender's defence.
+        /// pierce above 0 ignores the defender's defence.
         /// </summary>
-        protected int DamageCalc(BattleHeroData me, BattleHeroData enemy, int baseDmg, int percent, int flag)
+        protected int DamageCalc(BattleHeroData me, BattleHeroData enemy, int baseDmg, int percent, int pierce)
         {
             if (baseDmg <= 0)
             {
@@ -46,7 +46,7 @@ namespace DraroTia.Battle
                 baseDmg = atk + (atk * info.attack_ratio + me.GetAttrib(bat, "agi") * info.agi_ratio
                     + me.GetAttrib(bat, "str") * info.str_ratio + me.GetAttrib(bat, "mag") * info.magi_ratio) / 1000;
             }
-            return BattleCalc.Mitigate(baseDmg * percent / 100, enemy, bat, flag > 0);
+            return BattleCalc.Mitigate(baseDmg * percent / 100, enemy, bat, pierce > 0);
         }
     }
 

@@ -21,12 +21,12 @@ namespace DraroTia.Battle
             int dmg = 0;
             // One DamageCalc result is reused for all times-1 plain hits, so those hits never
             // differ from each other.
-            int dmg1 = DamageCalc(me, enemy, 0, 100, -1);
-            dmg = dmg1 * (times-1);
+            int hitDmg = DamageCalc(me, enemy, 0, 100, -1);
+            dmg = hitDmg * (times-1);
             // The final hit uses 100 + lastaddition. For example, grade 1 gives 2 × (hit at 100)
             // plus one hit at 250.
-            dmg1 = DamageCalc(me, enemy, -1, 100+lastaddition, -1);
-            dmg += dmg1;
+            hitDmg = DamageCalc(me, enemy, -1, 100+lastaddition, -1);
+            dmg += hitDmg;
             // Passes false for dodge regardless of info.ignore_dodge, unlike the single-hit
             // skills.
             Ibat.SkillDamage(enemy, info.damage_type, dmg, false);

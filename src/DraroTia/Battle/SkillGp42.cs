@@ -20,12 +20,12 @@ namespace DraroTia.Battle
         
             int dmg = 0;
             // One DamageCalc result is multiplied for the plain hits, so they are all equal.
-            int dmg1 = DamageCalc(me, enemy, 0, 100, -1);
-            dmg = dmg1 * (times-1);
+            int hitDmg = DamageCalc(me, enemy, 0, 100, -1);
+            dmg = hitDmg * (times-1);
             // Unlike SkillGp4, lastaddition here is the whole multiplier and is not added to 100.
             // For example, grade 1 gives 9 hits at 100 plus one at 110.
-            dmg1 = DamageCalc(me, enemy, -1, lastaddition, -1);
-            dmg += dmg1;
+            hitDmg = DamageCalc(me, enemy, -1, lastaddition, -1);
+            dmg += hitDmg;
             // Dodge is always passed as false, whatever info.ignore_dodge says.
             Ibat.SkillDamage(enemy, info.damage_type, dmg, false);
         }

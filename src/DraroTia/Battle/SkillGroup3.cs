@@ -20,13 +20,13 @@ namespace DraroTia.Battle
             // previous value, or 0 on first use, which makes the damage 0.
             SetParams();
             // Damage is based on the caster's current hp, not maximum hp. For example, hp 1000
-            // gives damage0 350; at grade 3 (ratio 250) damage becomes 875 before DamageCalc.
-            int damage0 = (int)System.Math.Round(me.hp * 35f / 100f);
-            int damage = (int)System.Math.Round((damage0 * ratio) / 100f);
-            int damage1 = DamageCalc(me, enemy, damage, 100, -1);
-            // The caster also takes damage0, the unscaled 35% of its hp, as self-damage.
-            Ibat.SkillDamage(me, info.damage_type, damage0, info.ignore_dodge == 0);
-            Ibat.SkillDamage(enemy, info.damage_type, damage1, info.ignore_dodge == 0);
+            // gives selfDamage 350; at grade 3 (ratio 250) baseDamage becomes 875 before DamageCalc.
+            int selfDamage = (int)System.Math.Round(me.hp * 35f / 100f);
+            int baseDamage = (int)System.Math.Round((selfDamage * ratio) / 100f);
+            int enemyDamage = DamageCalc(me, enemy, baseDamage, 100, -1);
+            // The caster also takes selfDamage, the unscaled 35% of its hp.
+            Ibat.SkillDamage(me, info.damage_type, selfDamage, info.ignore_dodge == 0);
+            Ibat.SkillDamage(enemy, info.damage_type, enemyDamage, info.ignore_dodge == 0);
         }
 
         /// <summary>

@@ -125,21 +125,21 @@ namespace DraroTia.Business {
             // labels that callers look up.
             Dictionary<string, int[]> dict = new Dictionary<string, int[]>();
             int after = hero.Quality;
-            int beore = after-1;
+            int before = after-1;
             
-            RankInfo rankInfo1 = ConfigMgr.Instance.GetRankInfo(beore);
+            RankInfo rankInfo1 = ConfigMgr.Instance.GetRankInfo(before);
             RankInfo rankInfo2 = ConfigMgr.Instance.GetRankInfo(after);
             
-            dict.Add("战力", new int[]{ForceScoreCalc(hero.hInfo.group, beore, hero.Level), ForceScoreCalc(hero.hInfo.group, after, hero.Level)});
+            dict.Add("战力", new int[]{ForceScoreCalc(hero.hInfo.group, before, hero.Level), ForceScoreCalc(hero.hInfo.group, after, hero.Level)});
             dict.Add("上限", new int[] { rankInfo1.grade_limit, rankInfo2.grade_limit });
             dict.Add("气海", new int[] { rankInfo1.skill_grade, rankInfo2.skill_grade});
-            dict.Add("生命", new int[]{GetHeroPropValue(hero.hInfo.group, beore, "生命", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "生命", hero.Level)});
-            dict.Add("攻击", new int[]{GetHeroPropValue(hero.hInfo.group, beore, "攻击", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "攻击", hero.Level)});
-            dict.Add("防御", new int[]{GetHeroPropValue(hero.hInfo.group, beore, "防御", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "防御", hero.Level)});
+            dict.Add("生命", new int[]{GetHeroPropValue(hero.hInfo.group, before, "生命", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "生命", hero.Level)});
+            dict.Add("攻击", new int[]{GetHeroPropValue(hero.hInfo.group, before, "攻击", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "攻击", hero.Level)});
+            dict.Add("防御", new int[]{GetHeroPropValue(hero.hInfo.group, before, "防御", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "防御", hero.Level)});
             
-            dict.Add("身法", new int[]{GetHeroPropValue(hero.hInfo.group, beore, "身法", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "身法", hero.Level)});
-            dict.Add("筋骨", new int[] { GetHeroPropValue(hero.hInfo.group, beore, "筋骨", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "筋骨", hero.Level) });
-            dict.Add("内力", new int[] { GetHeroPropValue(hero.hInfo.group, beore, "内力", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "内力", hero.Level) });
+            dict.Add("身法", new int[]{GetHeroPropValue(hero.hInfo.group, before, "身法", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "身法", hero.Level)});
+            dict.Add("筋骨", new int[] { GetHeroPropValue(hero.hInfo.group, before, "筋骨", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "筋骨", hero.Level) });
+            dict.Add("内力", new int[] { GetHeroPropValue(hero.hInfo.group, before, "内力", hero.Level), GetHeroPropValue(hero.hInfo.group, after, "内力", hero.Level) });
 
             return dict;
         }
@@ -148,25 +148,24 @@ namespace DraroTia.Business {
         /// 升阶属性变化
         /// </summary>
         public static Dictionary<string, int[]> PropChangeBeforeUpgrade(Hero hero) {
-            // Here after holds the current Quality and beore holds Quality+1, so each entry is
-            // {current, next}.
+            // Each entry is {current, next}.
             Dictionary<string, int[]> dict = new Dictionary<string, int[]>();
-            int after = hero.Quality;
-            int beore = after + 1;
+            int cur = hero.Quality;
+            int next = cur + 1;
             
             
-            RankInfo rankInfo1 = ConfigMgr.Instance.GetRankInfo(after);
-            RankInfo rankInfo2 = ConfigMgr.Instance.GetRankInfo(beore);
+            RankInfo rankInfo1 = ConfigMgr.Instance.GetRankInfo(cur);
+            RankInfo rankInfo2 = ConfigMgr.Instance.GetRankInfo(next);
 
-            dict.Add("战力", new int[]{ForceScoreCalc(hero.hInfo.group, after, hero.Level), ForceScoreCalc(hero.hInfo.group, beore, hero.Level)});
+            dict.Add("战力", new int[]{ForceScoreCalc(hero.hInfo.group, cur, hero.Level), ForceScoreCalc(hero.hInfo.group, next, hero.Level)});
             dict.Add("上限", new int[] { rankInfo1.grade_limit, rankInfo2.grade_limit });
-            dict.Add("生命", new int[]{GetHeroPropValue(hero.hInfo.group, after, "生命", hero.Level), GetHeroPropValue(hero.hInfo.group, beore, "生命", hero.Level)});
-            dict.Add("攻击", new int[]{GetHeroPropValue(hero.hInfo.group, after, "攻击", hero.Level), GetHeroPropValue(hero.hInfo.group, beore, "攻击", hero.Level)});
-            dict.Add("防御", new int[]{GetHeroPropValue(hero.hInfo.group, after, "防御", hero.Level), GetHeroPropValue(hero.hInfo.group, beore, "防御", hero.Level)});
+            dict.Add("生命", new int[]{GetHeroPropValue(hero.hInfo.group, cur, "生命", hero.Level), GetHeroPropValue(hero.hInfo.group, next, "生命", hero.Level)});
+            dict.Add("攻击", new int[]{GetHeroPropValue(hero.hInfo.group, cur, "攻击", hero.Level), GetHeroPropValue(hero.hInfo.group, next, "攻击", hero.Level)});
+            dict.Add("防御", new int[]{GetHeroPropValue(hero.hInfo.group, cur, "防御", hero.Level), GetHeroPropValue(hero.hInfo.group, next, "防御", hero.Level)});
             dict.Add("气海", new int[] { rankInfo1.skill_grade, rankInfo2.skill_grade});
-            dict.Add("身法", new int[]{GetHeroPropValue(hero.hInfo.group, after, "身法", hero.Level), GetHeroPropValue(hero.hInfo.group, beore, "身法", hero.Level)});
-            dict.Add("筋骨", new int[] { GetHeroPropValue(hero.hInfo.group, after, "筋骨", hero.Level), GetHeroPropValue(hero.hInfo.group, beore, "筋骨", hero.Level) });
-            dict.Add("内力", new int[] { GetHeroPropValue(hero.hInfo.group, after, "内力", hero.Level), GetHeroPropValue(hero.hInfo.group, beore, "内力", hero.Level) });
+            dict.Add("身法", new int[]{GetHeroPropValue(hero.hInfo.group, cur, "身法", hero.Level), GetHeroPropValue(hero.hInfo.group, next, "身法", hero.Level)});
+            dict.Add("筋骨", new int[] { GetHeroPropValue(hero.hInfo.group, cur, "筋骨", hero.Level), GetHeroPropValue(hero.hInfo.group, next, "筋骨", hero.Level) });
+            dict.Add("内力", new int[] { GetHeroPropValue(hero.hInfo.group, cur, "内力", hero.Level), GetHeroPropValue(hero.hInfo.group, next, "内力", hero.Level) });
             return dict;
         }
 
@@ -216,32 +215,32 @@ namespace DraroTia.Business {
             left = exp;
             // Collects only the steps for this rank and sorts them by grade, so the steps are paid
             // in grade order.
-            var strici = new List<EquipEnhanceInfo>();
+            var steps = new List<EquipEnhanceInfo>();
             var dict = ConfigMgr.Instance.GetEquipEnhanceInfos();
             foreach (var o in dict.Values) {
                 if (o.rank == rank) {
-                    strici.Add(o);
+                    steps.Add(o);
                 }
             }
             // For a rank with no steps, the result is 0 and left is the whole exp.
-            if (strici.Count == 0)
+            if (steps.Count == 0)
                 return 0;
-            strici.Sort(delegate(EquipEnhanceInfo a, EquipEnhanceInfo b) { return a.grade.CompareTo(b.grade); });
-            for (int i = 0; i < strici.Count; i++) {
+            steps.Sort(delegate(EquipEnhanceInfo a, EquipEnhanceInfo b) { return a.grade.CompareTo(b.grade); });
+            for (int i = 0; i < steps.Count; i++) {
                 // Each step is paid while exp covers it (<=). The first unaffordable step returns
                 // the grade below it. For example, costs 10/20/30 with exp 35 give grade 2 with
                 // left 5.
-                if (strici[i].required <= exp) {
-                    exp -= strici[i].required;
+                if (steps[i].required <= exp) {
+                    exp -= steps[i].required;
                 }
                 else {
                     left = exp;
-                    return strici[i].grade - 1;
+                    return steps[i].grade - 1;
                 }
             }
             // If every step is paid, the result is the highest grade and left is the surplus.
             left = exp;
-            return strici[strici.Count - 1].grade;
+            return steps[steps.Count - 1].grade;
         }
 
         /// <summary>
@@ -251,20 +250,20 @@ namespace DraroTia.Business {
             left = exp;
             var dict = ConfigMgr.Instance.GetSectGradeInfos();
             // Steps follow the dictionary's enumeration order; nothing here sorts them.
-            var strici = new List<SectGradeInfo>(dict.Values);
-            for (int i = 0; i < strici.Count; i++) {
+            var steps = new List<SectGradeInfo>(dict.Values);
+            for (int i = 0; i < steps.Count; i++) {
                 // Each step is paid while exp covers it (<=), as for equipment. For example, costs
                 // 10/20 with exp 30 give grade 2 with left 0.
-                if (strici[i].cost_sect_exp <= exp) {
-                    exp -= strici[i].cost_sect_exp;
+                if (steps[i].cost_sect_exp <= exp) {
+                    exp -= steps[i].cost_sect_exp;
                 }
                 else {
                     left = exp;
-                    return strici[i].grade - 1;
+                    return steps[i].grade - 1;
                 }
             }
             left = exp;
-            return strici[strici.Count - 1].grade;
+            return steps[steps.Count - 1].grade;
         }
 
         /// <summary>
