@@ -23,7 +23,7 @@ public class DlgHeroInfo : MonoBehaviour
 	Text txtname;
 	HeroItemCtrl heroitem;
 	GameObject goCost;
-	Transform tsGoldCost;
+	Transform tsMoneyCost;
 	Transform tsExpCost;
 	Transform tsDustCost;
 	Button btnUplevel;
@@ -66,7 +66,7 @@ public class DlgHeroInfo : MonoBehaviour
 		txtname = uiCtrls.GetCtrlComponent<Text>("name");
 		heroitem = uiCtrls.GetCtrlComponent<HeroItemCtrl>("heroitem");
 		goCost = uiCtrls.GetCtrl("cost");
-		tsGoldCost = uiCtrls.GetCtrlComponent<Transform>("costsilver");
+		tsMoneyCost = uiCtrls.GetCtrlComponent<Transform>("costsilver");
 		tsExpCost = uiCtrls.GetCtrlComponent<Transform>("costexp");
 		tsDustCost = uiCtrls.GetCtrlComponent<Transform>("costdust");
 		btnUplevel = uiCtrls.GetCtrlComponent<Button>("btnuplevel");
@@ -197,7 +197,7 @@ public class DlgHeroInfo : MonoBehaviour
 			int nextlevel = hobj.Level + 1;
 			// Costs come from the next level's grade row, not the current one.
 			HeroGradeInfo ninfo = ConfigMgr.Instance.GetHeroGradeInfo(nextlevel);
-			SetCost(tsGoldCost, ninfo.cost_money, PlayerMgr.Instance.Player.Profile.Money);
+			SetCost(tsMoneyCost, ninfo.cost_money, PlayerMgr.Instance.Player.Profile.Money);
 			SetCost(tsExpCost, ninfo.cost_hero_exp, PlayerMgr.Instance.Player.Profile.HeroExp);
 			SetCost(tsDustCost, ninfo.cost_dust, PlayerMgr.Instance.Player.Profile.Soul);
 		}

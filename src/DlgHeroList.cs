@@ -245,13 +245,13 @@ public class DlgHeroList : MonoBehaviour
     /// </summary>
     private void InitFilter()
     {
-        this.goFilter.transform.GetChild(0).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_1);
-        this.goFilter.transform.GetChild(1).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_2);
-        this.goFilter.transform.GetChild(2).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_3);
-        this.goFilter.transform.GetChild(3).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_4);
-        this.goFilter.transform.GetChild(4).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_5);
-        this.goFilter.transform.GetChild(5).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_6);
-        this.goFilter.transform.GetChild(6).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterClick_7);
+        this.goFilter.transform.GetChild(0).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterAll);
+        this.goFilter.transform.GetChild(1).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterCamp1);
+        this.goFilter.transform.GetChild(2).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterCamp2);
+        this.goFilter.transform.GetChild(3).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterCamp3);
+        this.goFilter.transform.GetChild(4).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterCamp4);
+        this.goFilter.transform.GetChild(5).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterCamp5);
+        this.goFilter.transform.GetChild(6).GetComponent<Toggle>().onValueChanged.AddListener(this.OnFilterCamp6);
     }
 
     private void ApplyFilter(int filter)
@@ -263,7 +263,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_1(bool val)
+    private void OnFilterAll(bool val)
     {
         // Only the toggle being turned on applies a filter, so the paired off event of a toggle
         // group does nothing.
@@ -273,7 +273,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_2(bool val)
+    private void OnFilterCamp1(bool val)
     {
         if (val)
         {
@@ -281,7 +281,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_3(bool val)
+    private void OnFilterCamp2(bool val)
     {
         if (val)
         {
@@ -289,7 +289,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_4(bool val)
+    private void OnFilterCamp3(bool val)
     {
         if (val)
         {
@@ -297,7 +297,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_5(bool val)
+    private void OnFilterCamp4(bool val)
     {
         if (val)
         {
@@ -305,7 +305,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_6(bool val)
+    private void OnFilterCamp5(bool val)
     {
         if (val)
         {
@@ -313,7 +313,7 @@ public class DlgHeroList : MonoBehaviour
         }
     }
 
-    private void OnFilterClick_7(bool val)
+    private void OnFilterCamp6(bool val)
     {
         if (val)
         {

@@ -10,7 +10,7 @@ public class HeroCtrl : MonoBehaviour
 {
     private GameObject heroPrefab;
     private Transform heroPoint;
-    private BatHeroItemCtrl heroCtrl;
+    private BatHeroItemCtrl portraitCtrl;
 
     private GameObject loseOb;
     
@@ -98,21 +98,21 @@ public class HeroCtrl : MonoBehaviour
     public void SetData(int id, int order, int level, bool isNpc)
     {
         // The portrait is created once and reused, so calling SetData again only updates it.
-        if (null == heroCtrl)
+        if (null == portraitCtrl)
         {
             GameObject obj = GameObjectUtil.CreateItem(this.heroPrefab, this.heroPoint);
             // Making the portrait the first sibling keeps the masks and texts of this slot drawn
             // over it.
             obj.transform.SetAsFirstSibling();
-            this.heroCtrl = obj.GetComponent<BatHeroItemCtrl>();
+            this.portraitCtrl = obj.GetComponent<BatHeroItemCtrl>();
         }
-        this.heroCtrl.SetActor(id, order, level, isNpc);
+        this.portraitCtrl.SetActor(id, order, level, isNpc);
         this.loseOb.SetActive(false);
     }
 
     public void ShowName(bool show)
     {
-        this.heroCtrl.ShowName(show);
+        this.portraitCtrl.ShowName(show);
     }
 
     /// <summary>

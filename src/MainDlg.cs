@@ -266,31 +266,31 @@ public class MainDlg : MonoBehaviour
     {
         goSign_RedPoint.SetActive(bnCommonHelper.HasSignReward(PlayerMgr.Instance.Player));
 
-        GameObject red1 = btnMenpai.transform.Find("redpoint").gameObject;
-        GameObject red2 = btnJianghu.transform.Find("redpoint").gameObject;
-        red1.SetActive(false);
-        red2.SetActive(false);
+        GameObject menpaiRedPoint = btnMenpai.transform.Find("redpoint").gameObject;
+        GameObject jianghuRedPoint = btnJianghu.transform.Find("redpoint").gameObject;
+        menpaiRedPoint.SetActive(false);
+        jianghuRedPoint.SetActive(false);
         // A feature counts once stageid is at or above its unlock constant and RedPointMgr has not
         // yet recorded its known flag.
         if (!RedPointMgr.Instance.CheckKnown("wineKnown") && stageid >= GlobalConst.WineShopUnlock)
         {
-            red1.SetActive(true);
+            menpaiRedPoint.SetActive(true);
         }
         if (!RedPointMgr.Instance.CheckKnown("marketKnown") && stageid >= GlobalConst.MarketUnlock)
         {
-            red1.SetActive(true);
+            menpaiRedPoint.SetActive(true);
         }
         if (!RedPointMgr.Instance.CheckKnown("upgradeKnown") && stageid >= GlobalConst.UpgradeUnlock)
         {
-            red1.SetActive(true);
+            menpaiRedPoint.SetActive(true);
         }
         if (!RedPointMgr.Instance.CheckKnown("towerKnown") && stageid >= GlobalConst.ForceShowUnlock)
         {
-            red2.SetActive(true);
+            jianghuRedPoint.SetActive(true);
         }
         if (!RedPointMgr.Instance.CheckKnown("trainKnown") && stageid >= GlobalConst.TrainUnlock)
         {
-            red2.SetActive(true);
+            jianghuRedPoint.SetActive(true);
         }
     }
 
@@ -429,8 +429,8 @@ public class MainDlg : MonoBehaviour
                 if (list != null && list.Count > 0)
                 {
                     GameObject dlg = DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle);
-                    BonusDlg tip = dlg.GetComponent<BonusDlg>();
-                    tip.SetData(list, string.Empty);
+                    BonusDlg bonusDlg = dlg.GetComponent<BonusDlg>();
+                    bonusDlg.SetData(list, string.Empty);
                 }
             }, true);
         });
@@ -443,20 +443,20 @@ public class MainDlg : MonoBehaviour
     void OnTaskBtn()
     {
         GameObject dlg = DlgMgr.Instance.ShowDlg("TaskDlg", DlgGroup.Middle);
-        TaskDlg tip = dlg.GetComponent<TaskDlg>();
-        if (tip != null)
+        TaskDlg taskDlg = dlg.GetComponent<TaskDlg>();
+        if (taskDlg != null)
         {
-            tip.SetData();
+            taskDlg.SetData();
         }
     }
 
     void OnBagBtn()
     {
         GameObject dlg = DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Middle);
-        PackDlg tip = dlg.GetComponent<PackDlg>();
-        if (tip != null)
+        PackDlg packDlg = dlg.GetComponent<PackDlg>();
+        if (packDlg != null)
         {
-            tip.SetData();
+            packDlg.SetData();
         }
         // Opening the bag counts as having seen the new items.
         goBag_RedPoint.SetActive(false);
@@ -487,14 +487,14 @@ public class MainDlg : MonoBehaviour
     void OnTestBtn()
     {
         GameObject dlg = DlgMgr.Instance.ShowDlg("RuleDlg", DlgGroup.Middle);
-        RuleDlg tip = dlg.GetComponent<RuleDlg>();
-        tip.SetData((int)RuleType.Test);
+        RuleDlg ruleDlg = dlg.GetComponent<RuleDlg>();
+        ruleDlg.SetData((int)RuleType.Test);
     }
     void OnSignBtn()
     {
         GameObject dlg = DlgMgr.Instance.ShowDlg("SignDlg", DlgGroup.Middle);
-        SignDlg tip = dlg.GetComponent<SignDlg>();
-        tip.SetData();
+        SignDlg signDlg = dlg.GetComponent<SignDlg>();
+        signDlg.SetData();
     }
 
     /// <summary>
@@ -543,8 +543,8 @@ public class MainDlg : MonoBehaviour
                     // If the sect dialog has never been created there is nothing to refresh.
                     if (go == null) return;
 
-                    DlgMenpai pak = go.GetComponent<DlgMenpai>();
-                    if (pak != null) pak.RefreshData();
+                    DlgMenpai menpaiDlg = go.GetComponent<DlgMenpai>();
+                    if (menpaiDlg != null) menpaiDlg.RefreshData();
                 }
             }
             catch (Exception e)

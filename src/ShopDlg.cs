@@ -192,22 +192,22 @@ public class ShopDlg : MonoBehaviour
         // Basic and Normal use the morning refresh time and interval; Disband uses the month ones.
         int refreshDays = type <= (int)ShopType.Normal ? GlobalConst.NormalShopTime : GlobalConst.DisbandShopTime;
         long refreshTime = type <= (int)ShopType.Normal ? pData.Profile.LastMorningRefreshTime : pData.Profile.LastMonthRefreshTime;
-        DateTime dtt = TimeUtil.GetDateTime(refreshTime);
+        DateTime lastRefresh = TimeUtil.GetDateTime(refreshTime);
         // Next reset is 08:00. If the last refresh was before 08:00, it is 08:00 that same day.
         // Otherwise it is 08:00 after refreshDays days. For example, a refresh at 10:00 with
         // refreshDays 1 gives 08:00 the next day.
-        DateTime dtt2 = dtt.Hour < 8 ? dtt.Date.AddHours(8) : dtt.Date.AddDays(refreshDays).AddHours(8);
-        long time2 = TimeUtil.GetTime(dtt2);
-        long time3 = time2 - TimeUtil.GetTime(DateTime.Now);
+        DateTime nextRefresh = lastRefresh.Hour < 8 ? lastRefresh.Date.AddHours(8) : lastRefresh.Date.AddDays(refreshDays).AddHours(8);
+        long nextRefreshTime = TimeUtil.GetTime(nextRefresh);
+        long timeLeft = nextRefreshTime - TimeUtil.GetTime(DateTime.Now);
         // Times are in milliseconds, so this rounds down to whole days; for example, 30 hours left
         // gives 1 day and shows a day count instead of a ticking timer.
-        int day = (int)(time3 / 1000 / 60 / 60 / 24);
+        int day = (int)(timeLeft / 1000 / 60 / 60 / 24);
         if(day < 1)
         {
-            cdCtrl.SetData(time2, delegate (long t3)
+            cdCtrl.SetData(nextRefreshTime, delegate (long left)
             {
                 //刷新文本
-                refreshTxt.text = string.Format("刷新时间：{0}", DlgHelper.GetTimeDesc(t3));
+                refreshTxt.text = string.Format("刷新时间：{0}", DlgHelper.GetTimeDesc(left));
             }, delegate ()
             {
                 cdCtrl.Stop(); //倒计时完成

@@ -49,13 +49,13 @@ public class SkillListDlg : MonoBehaviour
     /// </summary>
     public void SetData()
     {
-        LoadStuffList();
+        LoadSkillList();
     }
 
     /// <summary>
     /// 加载功法列表
     /// </summary>
-    private void LoadStuffList()
+    private void LoadSkillList()
     {
         // Item references are dropped along with the children, so HideRedPoint only searches the
         // current items.
@@ -98,17 +98,17 @@ public class SkillListDlg : MonoBehaviour
         return result;
     }
 
-    private void AddItem(Skill st)
+    private void AddItem(Skill skill)
     {        
         GameObject go = DlgMgr.Instance.LoadDlg("Ctrl/SkillItem", tfContainer);
         SkillItemCtrl skillItemCtrl = go.GetComponent<SkillItemCtrl>();
         if (skillItemCtrl != null)
         {
-            skillItemCtrl.SetData_Ins(st.Token, 0, OnItemClick);
+            skillItemCtrl.SetData_Ins(skill.Token, 0, OnItemClick);
             lstItems.Add(skillItemCtrl);
 
             // The red point marks a skill the player has not opened yet.
-            if (!st.IsCheck)
+            if (!skill.IsCheck)
             {
                 skillItemCtrl.SetRedPoint(true);
             }
@@ -121,21 +121,21 @@ public class SkillListDlg : MonoBehaviour
         DlgSkillInfo dlgSkillInfo = go.GetComponent<DlgSkillInfo>();
         if (dlgSkillInfo != null)
         {
-            Skill st = PlayerMgr.Instance.Player.SkillMgr.Query(token) as Skill;
-            if (st == null)
+            Skill skill = PlayerMgr.Instance.Player.SkillMgr.Query(token) as Skill;
+            if (skill == null)
             {
                 return;
             }
 
             // The skill is marked as seen locally on first open and its red point is cleared
             // before the info dialog is filled.
-            if (!st.IsCheck)
+            if (!skill.IsCheck)
             {
-                st.IsCheck = true;
+                skill.IsCheck = true;
 
                 HideRedPoint(token);
             }
-            dlgSkillInfo.SetData(st.gid, 0, 1);
+            dlgSkillInfo.SetData(skill.gid, 0, 1);
         }
     }    
 

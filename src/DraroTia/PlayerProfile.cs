@@ -564,15 +564,15 @@ namespace DraroTia
             if (tidList == null || tidList.Count == 0)
                 return;
 
-            int tmp = 0;
+            int taskId = 0;
             for (int i = 0; i < tidList.Count; i++)
             {
-                tmp = tidList[i];
-                if (tmp < TaskList.Length)
+                taskId = tidList[i];
+                if (taskId < TaskList.Length)
                 {
                     // SetValue writes into the array that the getter returns. Whether that reaches
                     // storage and gets marked dirty depends on Get returning the stored instance.
-                    TaskList.SetValue(state, tmp);
+                    TaskList.SetValue(state, taskId);
                 }
             }
         }
