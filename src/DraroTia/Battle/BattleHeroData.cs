@@ -38,10 +38,10 @@ namespace DraroTia.Battle
 
         public bool isNpc;
         public int camp;
-        public int energy;
         /// <summary>
         /// Energy only matters for skill 1: it fills up to skillcost_1 and is spent by that skill.
         /// </summary>
+        public int energy;
         public int index;
 
         public BattleHeroData(int heroid)
